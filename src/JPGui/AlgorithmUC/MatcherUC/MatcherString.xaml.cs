@@ -1,0 +1,22 @@
+using System.Windows;
+using System.Windows.Controls;
+using JPBusinessLayerM.Library.Matcher;
+
+namespace JPGui.AlgorithmUC.MatcherUC
+{
+    /// <summary>
+    /// Interaction logic for MatcherString.xaml
+    /// </summary>
+    public partial class MatcherString : UserControl
+    {
+        /// <summary>
+        /// Binds this editor to the given view model. The ref parameter is only read here and never
+        /// reassigned.
+        /// </summary>
+        public MatcherString(ref PropertyViewModel propertyViewModel)
+        {
+            InitializeComponent();
+            this.DataContext = propertyViewModel;
+        }
+    }
+}
