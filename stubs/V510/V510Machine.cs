@@ -15,6 +15,7 @@ namespace JPBusinessLayerM.Application
         private V510Machine()
         {
             V510ComWrapper = new V510ComWrapper(V510MachineSetting.Load());
+            ImageStore = new ImageStore(V510ComWrapper);
         }
 
         public static V510Machine Instance
@@ -23,5 +24,7 @@ namespace JPBusinessLayerM.Application
         }
 
         public V510ComWrapper V510ComWrapper { get; private set; }
+
+        public ImageStore ImageStore { get; private set; }
     }
 }
