@@ -433,7 +433,7 @@ namespace MilaRex.CustomUC
         }
 
         /// <summary>
-        /// UpDown mirrors across the horizontal axis, flipping Y.
+        /// X mirrors across the horizontal axis, flipping Y.
         /// </summary>
         private void OnButtonClick_MirrorX(object sender, RoutedEventArgs e)
         {
@@ -442,12 +442,12 @@ namespace MilaRex.CustomUC
                 return;
             }
 
-            CartesianMirrorTransform mirror = new CartesianMirrorTransform(CartesianMirrorTransform.Direction.UpDown);
+            CartesianMirrorTransform mirror = new CartesianMirrorTransform(CartesianMirrorTransform.Direction.X);
             _MirrorTransform(mirror);
         }
 
         /// <summary>
-        /// LeftRight mirrors across the vertical axis, flipping X.
+        /// Y mirrors across the vertical axis, flipping X.
         /// </summary>
         private void OnButtonClick_MirrorY(object sender, RoutedEventArgs e)
         {
@@ -456,7 +456,7 @@ namespace MilaRex.CustomUC
                 return;
             }
 
-            CartesianMirrorTransform mirror = new CartesianMirrorTransform(CartesianMirrorTransform.Direction.LeftRight);
+            CartesianMirrorTransform mirror = new CartesianMirrorTransform(CartesianMirrorTransform.Direction.Y);
             _MirrorTransform(mirror);
         }
 

@@ -20,7 +20,7 @@ namespace JPGui.CustomUC.MultipleBoard
 {
     /// <summary>
     /// Builds the ordered list of component-to-gantry pairs for a multi-board panel and turns the
-    /// three pairs into an affine transform from CAD to gantry coordinates.
+    /// three pairs into an affine transform from gantry to CAD coordinates.
     /// </summary>
     public class MultiBoardGenerator
     {

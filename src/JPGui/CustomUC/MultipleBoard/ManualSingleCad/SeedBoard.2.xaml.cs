@@ -422,7 +422,7 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
             {
                 return;
             }
-            CartesianMirrorTransform mirrorTransform = new CartesianMirrorTransform(CartesianMirrorTransform.Direction.FlipX);
+            CartesianMirrorTransform mirrorTransform = new CartesianMirrorTransform(CartesianMirrorTransform.Direction.X);
             _MirrorTransform(mirrorTransform);
         }
 
@@ -432,7 +432,7 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
             {
                 return;
             }
-            CartesianMirrorTransform mirrorTransform = new CartesianMirrorTransform(CartesianMirrorTransform.Direction.FlipY);
+            CartesianMirrorTransform mirrorTransform = new CartesianMirrorTransform(CartesianMirrorTransform.Direction.Y);
             _MirrorTransform(mirrorTransform);
         }
 

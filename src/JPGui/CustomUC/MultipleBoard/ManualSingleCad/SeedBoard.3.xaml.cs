@@ -333,10 +333,10 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
                 else if (boardDlg.MapComponents.Count == 2)
                 {
                     _affineMatrix = new AffineMatrix();
-                    // Two pairs are passed as the gantry positions first, then the model
+                    // Two pairs are passed as the model positions first, then the gantry
                     // positions.
-                    _affineMatrix.CalculateAffineMatrix(new System.Windows.Point(boardDlg.MapComponents[0].XGantry, boardDlg.MapComponents[0].YGantry), new System.Windows.Point(boardDlg.MapComponents[1].XGantry, boardDlg.MapComponents[1].YGantry),
-                        _GetComponentPosition(boardDlg.MapComponents[0]), _GetComponentPosition(boardDlg.MapComponents[1]));
+                    _affineMatrix.CalculateAffineMatrix(_GetComponentPosition(boardDlg.MapComponents[0]), _GetComponentPosition(boardDlg.MapComponents[1]),
+                        new System.Windows.Point(boardDlg.MapComponents[0].XGantry, boardDlg.MapComponents[0].YGantry), new System.Windows.Point(boardDlg.MapComponents[1].XGantry, boardDlg.MapComponents[1].YGantry));
                 }
             }
             else
