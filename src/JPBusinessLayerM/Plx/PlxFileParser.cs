@@ -14,8 +14,9 @@ namespace JPBusinessLayerM.Plx
     /// Reads and writes a CAD program. The .plx file is XML: a Plx root (attributes Row1, Row2)
     /// holding the global Fiducial elements and one Board element per board, each with its
     /// Component and local Fiducial elements; these are the XmlSerializer form of
-    /// EvtaRix.DataLayer.Component and Fiducial, with NumberId and BoardId attributes added. The
-    /// .eplx file beside it holds each component's extended properties: an EPlx root with one
+    /// EvtaRix.DataLayer.Component and Fiducial, with a NumberId attribute added. The board of a
+    /// component or fiducial is the Board element holding it: on load its BoardId is that board's
+    /// 1-based position (0 for a global fiducial). The .eplx file beside it holds each component's extended properties: an EPlx root with one
     /// Component element per component (attributes Board, the 1-based board position, and
     /// ReferenceDesignator) around the XmlSerializer form of ExtendProperties.
     /// Units are microns, Y up.
@@ -107,23 +108,24 @@ namespace JPBusinessLayerM.Plx
 
                 foreach (XElement element in root.Elements("Fiducial"))
                 {
-                    panel.Fiducials.Add(_ReadFiducial(element));
+                    panel.Fiducials.Add(_ReadFiducial(element, 0));
                 }
                 foreach (XElement boardElement in root.Elements("Board"))
                 {
                     PlxBoardViewModel board = new PlxBoardViewModel();
+                    int boardId = panel.Boards.Count + 1;
                     foreach (XElement element in boardElement.Elements("Component"))
                     {
                         Component component = (Component)_componentSerializer.Deserialize(element.CreateReader());
                         board.Components.Add(new PlxComponentViewModel(new PlxComponent { Component = component })
                         {
                             NumberId = (int)element.Attribute("NumberId"),
-                            BoardId = (int)element.Attribute("BoardId")
+                            BoardId = boardId
                         });
                     }
                     foreach (XElement element in boardElement.Elements("Fiducial"))
                     {
-                        board.Fiducials.Add(_ReadFiducial(element));
+                        board.Fiducials.Add(_ReadFiducial(element, boardId));
                     }
                     panel.Boards.Add(board);
                 }
@@ -176,7 +178,7 @@ namespace JPBusinessLayerM.Plx
                 foreach (PlxComponentViewModel component in board.Components)
                 {
                     XElement element = _Serialize(_componentSerializer, component.Component);
-                    element.Add(new XAttribute("NumberId", component.NumberId), new XAttribute("BoardId", component.BoardId));
+                    element.Add(new XAttribute("NumberId", component.NumberId));
                     boardElement.Add(element);
                 }
                 if (board.Fiducials != null)
@@ -267,14 +269,14 @@ namespace JPBusinessLayerM.Plx
         private static XElement _WriteFiducial(PlxFiducialViewModel fiducial)
         {
             XElement element = _Serialize(_fiducialSerializer, new Fiducial { X = fiducial.X, Y = fiducial.Y });
-            element.Add(new XAttribute("NumberId", fiducial.NumberId), new XAttribute("BoardId", fiducial.BoardId));
+            element.Add(new XAttribute("NumberId", fiducial.NumberId));
             return element;
         }
 
-        private static PlxFiducialViewModel _ReadFiducial(XElement element)
+        private static PlxFiducialViewModel _ReadFiducial(XElement element, int boardId)
         {
             Fiducial fiducial = (Fiducial)_fiducialSerializer.Deserialize(element.CreateReader());
-            return new PlxFiducialViewModel(new PlxFiducial { BoardId = (int)element.Attribute("BoardId"), Fiducial = fiducial })
+            return new PlxFiducialViewModel(new PlxFiducial { BoardId = boardId, Fiducial = fiducial })
             {
                 NumberId = (int)element.Attribute("NumberId")
             };
