@@ -9,6 +9,7 @@ using System.Media;
 using System.Windows.Input;
 using System.Windows.Media;
 using JPBusinessLayerM.Application;
+using TelviVio;
 
 namespace PluginEPlxConvertor
 {
