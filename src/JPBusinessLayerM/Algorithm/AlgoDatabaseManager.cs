@@ -80,7 +80,7 @@ namespace JPBusinessLayerM.Algorithm
         #region Public Methods
 
         /// <summary>
-        /// Gives the messages (AlgoDataBase_message1, 2) in the chosen language.
+        /// Gives the messages (AlgoDataBase_message1, 3) in the chosen language.
         /// </summary>
         public void SetResourceManager(ResourceManager resourceManager)
         {
@@ -100,7 +100,7 @@ namespace JPBusinessLayerM.Algorithm
                 LoadDatabaseWithAlternate(datPath);
                 if (!_isValidHeader)
                 {
-                    throw new InvalidDataException(_Message("AlgoDataBase_message1", "Invalid algorithm database: ") + datPath);
+                    throw new InvalidDataException(_Message("AlgoDataBase_message1", "Failed to load the algorithm database.") + " " + datPath);
                 }
             }
         }
@@ -212,7 +212,7 @@ namespace JPBusinessLayerM.Algorithm
             }
             catch (Exception ex)
             {
-                _ShowError(_Message("AlgoDataBase_message2", "Unable to write the database ") + dat + " : " + ex.Message);
+                _ShowError(_Message("AlgoDataBase_message3", "Failed to save the algorithm database.") + " " + dat + " : " + ex.Message);
                 return false;
             }
         }

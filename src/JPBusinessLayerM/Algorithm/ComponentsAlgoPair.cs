@@ -8,7 +8,7 @@ namespace JPBusinessLayerM.Algorithm
     /// </summary>
     public class ComponentsAlgoPair
     {
-        public ComponentsAlgoPair(Algorithm algo)
+        internal ComponentsAlgoPair(Algorithm algo)
         {
             Algo = algo;
             Components = new List<PlxComponentViewModel>();

@@ -15,7 +15,7 @@ namespace JPBusinessLayerM.Library
         /// <summary>
         /// The program name of every library algorithm.
         /// </summary>
-        public const string GoldenLibraryName = "Golden Library";
+        internal const string GoldenLibraryName = "Golden Library";
 
         public AlgoLibraryManager()
         {

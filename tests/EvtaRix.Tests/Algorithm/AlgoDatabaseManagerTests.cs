@@ -80,7 +80,7 @@ namespace EvtaRix.Tests.Algorithm
         {
             var resistor = Algo("r0603", 900);
             var capacitor = Algo("c0402", 500, "P2");
-            PlxFileParser plx = Plx(new[] { "R1", "r0603", "P1", "" }, new[] { "C1", "n0000", "P2", "" },
+            PlxFileParser plx = PlxOf(new[] { "R1", "r0603", "P1", "" }, new[] { "C1", "n0000", "P2", "" },
                                     new[] { "U1", "n0000", "", "" }, new[] { "R2", "r0603", "P2", "" });
 
             Database(resistor, capacitor).MapAlgorithm(ref plx);

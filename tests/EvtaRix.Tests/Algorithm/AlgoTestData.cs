@@ -68,7 +68,7 @@ namespace EvtaRix.Tests.Algorithm
         /// A one-board program of components (reference designator, device type, part number,
         /// shape), written to a file and loaded.
         /// </summary>
-        public static PlxFileParser Plx(params string[][] components)
+        public static PlxFileParser PlxOf(params string[][] components)
         {
             PlxFileParser plx = new PlxFileParser();
             PlxBoardViewModel board = new PlxBoardViewModel();

@@ -20,7 +20,7 @@ namespace EvtaRix.Tests.Algorithm
             string seedDat = Path.Combine(folder, "seed.dat");
             Database(Algo("default", 1, "P8"), Algo("0805", 2)).WriteDatabaseAndOCV(seedDat);
             seed.LoadGoldenDatabase(seedDat);
-            var plx = Plx(new[] { "R1", "", "P1", "0603" }, new[] { "R2", "", "P1", "0603" }, new[] { "C1", "", "P2", "0805" },
+            var plx = PlxOf(new[] { "R1", "", "P1", "0603" }, new[] { "R2", "", "P1", "0603" }, new[] { "C1", "", "P2", "0805" },
                           new[] { "C2", "", "P3", "0805" }, new[] { "U1", "", "P4", "qfp" }, new[] { "U2", "", "P5", "qfp" });
 
             AlgorithmLinker linker = new AlgorithmLinker();

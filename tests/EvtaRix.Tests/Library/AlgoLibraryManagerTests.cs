@@ -65,7 +65,7 @@ namespace EvtaRix.Tests.Library
             string seedDat = Path.Combine(TestFolder.Create(), "seed.dat");
             Database(Algo("new2", 1)).WriteDatabaseAndOCV(seedDat);
             seed.LoadGoldenDatabase(seedDat);
-            var plx = Plx(new[] { "R1", "new2", "", "" }, new[] { "R2", "n0000", "P1", "" }, new[] { "R3", "same", "", "" });
+            var plx = PlxOf(new[] { "R1", "new2", "", "" }, new[] { "R2", "n0000", "P1", "" }, new[] { "R3", "same", "", "" });
 
             AlgoDatabaseManager result = _Load(_Library()).CompareAlgorithm(_Program(), seed, plx);
 
