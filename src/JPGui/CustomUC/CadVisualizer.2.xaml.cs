@@ -6,12 +6,10 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using JPBusinessLayerM.Sequence;
 using System.Xml.XPath;
 using JPBusinessLayerM;
 using JPBusinessLayerM.Core;
 using JPBusinessLayerM.Plx;
-using JPDataLayer;
 using System.Threading;
 using System.Xml.Linq;
 

@@ -11,11 +11,7 @@ using System.Windows.Shapes;
 
 using JPBusinessLayerM.Core;
 using JPBusinessLayerM.Plx;
-using JPCore.CadImage;
-using JPBusinessLayerM.Plx.Xml;
 using JPBusinessLayerM.Application;
-using Solmerio.FDInterface;
-using JPGui.ApplicationSetting;
 using System.Windows.Controls.Primitives;
 
 namespace JPGui.CustomUC

@@ -1,14 +1,9 @@
 namespace JPGui.CustomUC
 {
     using JPBusinessLayerM.Core;
-    using JPBusinessLayerM.Interface;
-    using JPBusinessLayerM.Output;
     using JPBusinessLayerM.Plx;
-    using JPBusinessLayerM.Setting;
-    using JPBusinessLayerM.Validation;
     using JPCore;
     using JPGui.Properties;
-    using JPInterProcessCOM;
     using Microsoft.Win32;
     using System;
     using System.Collections.Generic;
@@ -209,7 +204,7 @@ namespace JPGui.CustomUC
                     // Tree view selection is reset on every left release, whether it ends a click
                     // or a box select.
                     this.tvSelectedItems = new Dictionary<TreeViewItem, string>();
-                    this.ClearTreeViewSelection(this.CadTreeView);
+                    ClearTreeViewSelection(this.CadTreeView);
 
                     // A region wider or taller than 5 map units counts as a box select; anything
                     // smaller is handled as a click at the release point.
@@ -335,7 +330,7 @@ namespace JPGui.CustomUC
                                     {
                                         this._selectedDisplayComponents.Clear();
                                         this.DataGrid_PlxComponents.SelectedItems.Clear();
-                                        this.ClearTreeViewSelection(this.CadTreeView);
+                                        ClearTreeViewSelection(this.CadTreeView);
                                         this.TreeViewSelectedItems = new List<PlxComponentViewModel>();
                                         this.StackPanel_ComponentInformation.DataContext = null;
                                         // Shift or Ctrl toggles the board; otherwise a selected
@@ -380,7 +375,7 @@ namespace JPGui.CustomUC
                                 this._selectedDisplayComponents.Clear();
                                 this.DataGrid_PlxComponents.SelectedItems.Clear();
                                 this._selectedBoards.Clear();
-                                this.ClearTreeViewSelection(this.CadTreeView);
+                                ClearTreeViewSelection(this.CadTreeView);
                                 this.TreeViewSelectedItems = new List<PlxComponentViewModel>();
                                 this.StackPanel_ComponentInformation.DataContext = null;
                             }

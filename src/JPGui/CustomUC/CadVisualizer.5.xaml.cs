@@ -8,12 +8,8 @@ using System.Windows.Media;
 using System.Windows.Resources;
 using JPBusinessLayerM.Plx;
 using JPBusinessLayerM.Core;
-using JPBusinessLayerM.BasicComponent;
-using JPGui.Themes;
 using System.Collections.Generic;
-using EvtaRix.Core;
 using System.Linq;
-using JPBusinessLayerM.Common;
 using JPBusinessLayerM.Application;
 
 namespace JPGui.CustomUC
@@ -497,6 +493,27 @@ namespace JPGui.CustomUC
             else
             {
                 Deselect(treeViewItem);
+            }
+        }
+
+        /// <summary>
+        /// Selects the tree items of the given components and expands their categories. Each
+        /// item raises TreeViewItem.Selected once its container exists, and
+        /// TreeViewSelectedItemChanged highlights it.
+        /// </summary>
+        private void SetTreeViewSelectedItem(List<PlxComponentViewModel> components)
+        {
+            HashSet<PlxComponentViewModel> selected = new HashSet<PlxComponentViewModel>(components);
+            foreach (CadComponentCategories category in viewModel.Categories)
+            {
+                foreach (CadComponentRefDesViewModel refDes in category.RefDes)
+                {
+                    if (selected.Contains(refDes.Component))
+                    {
+                        category.IsExpanded = true;
+                        refDes.IsSelected = true;
+                    }
+                }
             }
         }
 

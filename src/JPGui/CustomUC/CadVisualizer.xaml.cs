@@ -12,10 +12,6 @@ using System.Threading;
 // Core
 using JPBusinessLayerM.Core;
 
-// SystemData
-using JPBusinessLayerM.SystemData;
-using JPBusinessLayerM.Settings;
-
 // EPlx
 using JPBusinessLayerM.Plx;
 // Algorithm
@@ -45,15 +41,6 @@ namespace JPGui.CustomUC
         private string message15;
         private string message16;
         #region public static member
-        /// <summary>
-        /// Scale from microns to pixels.
-        /// </summary>
-        static double PixelPerMicron = 0.0;
-
-        /// <summary>
-        /// default size of component in microns
-        /// </summary>
-        static int DefaultDisplayComponentSize = 0;
         #endregion
         //Open Source colecction
         Dictionary<TreeViewItem, string> tvSelectedItems = new Dictionary<TreeViewItem, string>();
@@ -555,8 +542,7 @@ namespace JPGui.CustomUC
 
             int width = _coorSysBound.Right - _coorSysBound.Left;
             int height = _coorSysBound.Top - _coorSysBound.Bottom;
-            // The micron extent is converted to pixels. With PixelPerMicron still 0.0, the
-            // coordinate system gets zero width and height.
+            // The micron extent is converted to pixels.
             width = (int)(width * PixelPerMicron);
             height = (int)(height * PixelPerMicron);
 

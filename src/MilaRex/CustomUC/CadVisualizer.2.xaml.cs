@@ -11,13 +11,9 @@ using MessageBox = System.Windows.MessageBox;
 using System.Linq.Expressions;
 using JPBusinessLayerM;
 using JPCore;
-using JPInterProcessCOM;
-using JPCore.SOAP.V500;
-using ValmeRel.ePlx;
-using ePLX;
 #endregion
 
-namespace MilaRex.CustomUC
+namespace JPGui.CustomUC
 {
     /// <summary>
     /// Display a CAD graphic (i.e children bit) using WPF graphics

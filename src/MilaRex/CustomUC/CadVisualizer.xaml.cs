@@ -7,11 +7,11 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
-using IxleBexM.Core;
-using IxleBexM.Plx;
+using JPBusinessLayerM.Core;
+using JPBusinessLayerM.Plx;
 using St = System.Windows.Documents;
 
-namespace MilaRex.CustomUC
+namespace JPGui.CustomUC
 {
     public partial class CadVisualizer
     {
@@ -234,17 +234,17 @@ namespace MilaRex.CustomUC
                         if (index >= 0)
                         {
                             board.Fiducials.Remove(fd);
-                            // Boards are appended until Boards[index] exists. For example, with 2
-                            // boards and index 3, boards 2 and 3 are added.
-                            if (_plxFile.Panel.Boards.Count <= index)
+                            // Boards are appended until the board of the new BoardId exists. For
+                            // example, with 2 boards and BoardId 4, boards 3 and 4 are added.
+                            if (_plxFile.Panel.Boards.Count <= fd.BoardIndex)
                             {
-                                for (int i = _plxFile.Panel.Boards.Count; i <= index; i++)
+                                for (int i = _plxFile.Panel.Boards.Count; i <= fd.BoardIndex; i++)
                                 {
                                     _plxFile.Panel.Boards.Add(new PlxBoardViewModel());
                                 }
                             }
 
-                            _plxFile.Panel.Boards[index].Fiducials.Add(fd);
+                            _plxFile.Panel.Boards[fd.BoardIndex].Fiducials.Add(fd);
                             // Stop after the first board that held the fiducial, because the board
                             // list may have just grown.
                             break;
