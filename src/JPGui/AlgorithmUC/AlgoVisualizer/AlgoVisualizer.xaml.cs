@@ -8,7 +8,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using JPBusinessLayerM.Algorithm;
 using System.IO;
-using JPGui.Util;
 
 namespace JPGui.AlgorithmUC.AlgoVisualizer
 {

@@ -1,6 +1,6 @@
 using System.Windows.Media.Imaging;
 
-namespace MilaRex.AlgorithmUC.AlgoVisualizer
+namespace JPGui.AlgorithmUC.AlgoVisualizer
 {
     /// <summary>
     /// Raises no change notifications, so bound views miss later property changes.

@@ -11,7 +11,7 @@ using System.IO;
 using JPBusinessLayerM.Algorithm;
 using JPBusinessLayer;
 
-namespace MilaRex.CustomUC.AlgoLibrary
+namespace JPGui.CustomUC.AlgoLibrary
 {
     /// <summary>
     /// Interaction logic for AlgoConflictVisualizer.xaml

@@ -5,7 +5,7 @@ using System.Windows.Documents;
 
 using JPBusinessLayerM.Algorithm;
 
-namespace MilaRex.CustomUC.AlgoLibrary
+namespace JPGui.CustomUC.AlgoLibrary
 {
     /// <summary>
     /// Interaction logic for AlgoConflictVisualizerWindow.xaml
@@ -46,7 +46,8 @@ namespace MilaRex.CustomUC.AlgoLibrary
         /// </summary>
         private void OnSaveAndExit(int option)
         {
-            Event_OnSaveAndExit(option);
+            if (Event_OnSaveAndExit != null)
+                Event_OnSaveAndExit(option);
         }
 
 

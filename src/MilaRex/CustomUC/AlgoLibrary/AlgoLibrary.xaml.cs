@@ -3,10 +3,9 @@ using System.Windows.Controls;
 using JPBusinessLayerM.Algorithm;
 using System.Xml.Serialization;
 
-using JPCore.MetaData;
 using JPBusinessLayer;
 
-namespace MilaRex.CustomUC.AlgoLibrary
+namespace JPGui.CustomUC.AlgoLibrary
 {
     /// <summary>
     /// Interaction logic for AlgoLibrary.xaml

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 
-namespace MilaRex.CustomUC.AlgoLibrary
+namespace JPGui.CustomUC.AlgoLibrary
 {
     public class AlgorithmAssignmentListViewModel : INotifyPropertyChanged
     {
