@@ -1,13 +1,9 @@
 using JPBusinessLayerM.Algorithm;
 using JPBusinessLayerM.Application;
-using JPBusinessLayerM.DBService;
-using JPBusinessLayerM.FileOperations;
 using JPBusinessLayerM.Library;
-using JPBusinessLayerM.Measurement;
 using JPBusinessLayerM.Plx;
 using JPBusinessLayerM.Program;
 using JPGui.CommonUC;
-using JPInterProcessCOM.Data;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -151,10 +147,10 @@ namespace JPGui.CustomUC.AlgoLibrary
             else
             {
                 string selectedPath = UserControl_ProgramBrowser.SelectedProgram.PlxFullPath;
-                string selectedV510 = UserControl_ProgramBrowser.SelectedBoard.BoardName;
+                string selectedV510 = V510Machine.Instance.V510ComWrapper.Board().GetBoardTemplate() + ".plx";
 
-                // The PLX file name, including its extension, must equal the board name chosen in
-                // the browser. Otherwise a reload would load a program other than the one being
+                // The PLX file name, including its extension, must equal the board template the
+                // engine has loaded. Otherwise a reload would load a program other than the one being
                 // edited.
                 if (string.Equals(Path.GetFileName(selectedPath), selectedV510))
                 {

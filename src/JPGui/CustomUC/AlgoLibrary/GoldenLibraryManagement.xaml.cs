@@ -153,9 +153,9 @@ namespace JPGui.CustomUC.AlgoLibrary
             string libFolder = LocalGoldenLibrary.Instance.SelectedLibraryFolder.LibraryFolder;
             LocalGoldenLibrary.Instance.LibraryManager.RenameOCV(libFolder,
                                                                  TextBox_Prefix.Text, TextBox_Postfix.Text);
-            // Reload is expected to raise the library-loaded event, which refreshes the counts and
-            // list through OnLibraryLoaded; this handler does not refresh them itself.
+            // Reload raises no library-loaded event, so the counts and list are refreshed here.
             LocalGoldenLibrary.Instance.Reload();
+            _RefreshGoldenLibraryInfo();
         }
 
         /// <summary>
