@@ -1,28 +1,7 @@
-using Core.Etc;
-using Dek.Core;
-using Dek.Core.ComLayer;
-using Dek.Core.VSE;
-using JPBusinessLayer.Etc;
 using JPBusinessLayerM;
 using JPBusinessLayerM.Core;
-using JPBusinessLayerM.DataModel;
-using JPBusinessLayerM.DataModel.Profile;
 using JPBusinessLayerM.Plx;
-using JPBusinessLayerM.Plx.CadParser;
-using JPBusinessLayerM.Plx.XmlParser;
-using JPDataLayer;
-using JPDataLayer.Etc;
-using JPDataLayer.Etc.Result;
-using JPDataLayer.Etc.type;
-using JPDataLayer.Plx;
-using JPGui.Drawing;
-using JPGui.Etc;
-using JPGui.Mvvm;
-using JPGui.Window;
 using Microsoft.Win32;
-using PluginContracts;
-using PluginContracts.Adorner;
-using PluginContracts.DataModel;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -49,17 +28,17 @@ namespace JPGui.CustomUC
 			// With OffsetX 100, X 50, RefPoint.X 20, MoveRatio 2 and reference X 10, the result is
 			// 100 + 30*2 + 10 = 170 before scaling.
 			position.X = this._coorSys.OffsetX + (position.X - this._coorSys.RefPoint.X) * this._coorSys.MoveRatio + this._coorSysReferencePt.X;
-			position.X *= this.CameraResolution;
+			position.X *= CameraResolution;
 			// Y is subtracted from the reference point because layout Y grows upward while screen
 			// Y grows downward.
 			position.Y = this._coorSysReferencePt.Y - (this._coorSys.OffsetY + (position.Y - this._coorSys.RefPoint.Y) * this._coorSys.MoveRatio);
-			position.Y *= this.CameraResolution;
+			position.Y *= CameraResolution;
 			switch (this._mode)
 			{
 			case LiveCadVisualizer.MODE.Select:
 			{
 				this.tvSelectedItems = new Dictionary<TreeViewItem, string>();
-				this.ClearTreeViewSelection(this.CadTreeView);
+				ClearTreeViewSelection(this.CadTreeView);
 				// A press that produced no single region, or one no larger than 5 by 5 in both
 				// directions, counts as a click. Anything bigger is handled below as a drag
 				// selection.
@@ -138,7 +117,7 @@ namespace JPGui.CustomUC
 							{
 								this._selectedDisplayComponents.Clear();
 								this.DataGrid_PlxComponents.SelectedItems.Clear();
-								this.ClearTreeViewSelection(this.CadTreeView);
+								ClearTreeViewSelection(this.CadTreeView);
 								this.TreeViewSelectedItems = new List<PlxComponentViewModel>();
 								this.StackPanel_ComponentInformation.DataContext = null;
 								if (Keyboard.Modifiers == ModifierKeys.Shift || Keyboard.Modifiers == ModifierKeys.Control)
@@ -180,7 +159,7 @@ namespace JPGui.CustomUC
 					this._selectedDisplayComponents.Clear();
 					this.DataGrid_PlxComponents.SelectedItems.Clear();
 					this._selectedBoards.Clear();
-					this.ClearTreeViewSelection(this.CadTreeView);
+					ClearTreeViewSelection(this.CadTreeView);
 					this.TreeViewSelectedItems = new List<PlxComponentViewModel>();
 					this.StackPanel_ComponentInformation.DataContext = null;
 					return;
@@ -188,10 +167,10 @@ namespace JPGui.CustomUC
 				// The drag rectangle is converted with the same Y flip and divided by
 				// PixelPerMicron. Top therefore ends above Bottom, which is what _IsPointInRect
 				// expects.
-				double left = (this._selectRegion[0].Bounds.Left + this._coorSysReferencePt.X) / (double)this.PixelPerMicron;
-				double right = (this._selectRegion[0].Bounds.Right + this._coorSysReferencePt.X) / (double)this.PixelPerMicron;
-				double top = (this._coorSysReferencePt.Y - this._selectRegion[0].Bounds.Top) / (double)this.PixelPerMicron;
-				double bottom = (this._coorSysReferencePt.Y - this._selectRegion[0].Bounds.Bottom) / (double)this.PixelPerMicron;
+				double left = (this._selectRegion[0].Bounds.Left + this._coorSysReferencePt.X) / (double)PixelPerMicron;
+				double right = (this._selectRegion[0].Bounds.Right + this._coorSysReferencePt.X) / (double)PixelPerMicron;
+				double top = (this._coorSysReferencePt.Y - this._selectRegion[0].Bounds.Top) / (double)PixelPerMicron;
+				double bottom = (this._coorSysReferencePt.Y - this._selectRegion[0].Bounds.Bottom) / (double)PixelPerMicron;
 				// The casts to int truncate the edges toward zero.
 				CartesianRect rect = new CartesianRect((int)left, (int)top, (int)right, (int)bottom);
 				// While this flag is set, DataGrid_PlxComponents_SelectionChanged ignores the grid
@@ -270,8 +249,8 @@ namespace JPGui.CustomUC
 			{
 				// This reverses the scaling applied in the mouse-up handler, taking the offset
 				// back to control pixels before converting it to map coordinates.
-				point.X = (this._curOffset.X / this.CameraResolution - this._coorSys.OffsetX - this._coorSysReferencePt.X) / this._coorSys.MoveRatio + this._coorSys.RefPoint.X;
-				point.Y = (-(this._curOffset.Y / this.CameraResolution) + this._coorSysReferencePt.Y - this._coorSys.OffsetY) / this._coorSys.MoveRatio + this._coorSys.RefPoint.Y;
+				point.X = (this._curOffset.X / CameraResolution - this._coorSys.OffsetX - this._coorSysReferencePt.X) / this._coorSys.MoveRatio + this._coorSys.RefPoint.X;
+				point.Y = (-(this._curOffset.Y / CameraResolution) + this._coorSysReferencePt.Y - this._coorSys.OffsetY) / this._coorSys.MoveRatio + this._coorSys.RefPoint.Y;
 				this._ConvertToMapCoordinate(ref point);
 				point.X += this._coorSysReferencePt.X;
 				point.Y -= this._coorSysReferencePt.Y;
@@ -403,7 +382,7 @@ namespace JPGui.CustomUC
 			if (this.DataGrid_PlxComponents.SelectedItems.Count > 0 && !this._dragSelect && this.DataGrid_PlxComponents.SelectedItems.Count > 0 && !this._inTreeView && this.DataGrid_PlxComponents.SelectedItems.Count > 0 && !this._textboxSearch)
 			{
 				this.TreeViewSelectedItems = new List<PlxComponentViewModel>();
-				if (Keyboard.Modifiers != ModifierKeys.Shift || Keyboard.Modifiers != ModifierKeys.Control)
+				if (Keyboard.Modifiers != ModifierKeys.Shift && Keyboard.Modifiers != ModifierKeys.Control)
 				{
 					this._selectedDisplayBoards.Clear();
 					this._selectedDisplayComponents.Clear();

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.IO.Ports;
 using System.Windows.Controls.Primitives;
 using JPBusinessLayer;
-using JPBusinessLayer.DataStruct;
 using WinForm = System.Windows.Forms;
 using System.Xml.Serialization;
 using System.Windows.Threading;

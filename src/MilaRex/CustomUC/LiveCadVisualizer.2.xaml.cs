@@ -12,15 +12,11 @@ using System.Linq;
 
 using JPBusinessLayerM.Core;
 using JPBusinessLayerM.Plx;
-using JPBusinessLayer.Dao;
 using JPBusinessLayer;
-using JPDataLayer;
-using JPCore.Util;
-using MilaRex.Properties;
 using Point = System.Windows.Point;
 using JPBusinessLayerM.Application;
 
-namespace MilaRex.CustomUC
+namespace JPGui.CustomUC
 {
     /// <summary>
     /// Interaction logic for LiveCadVisualizer.xaml
@@ -34,35 +30,6 @@ namespace MilaRex.CustomUC
             SELECT_RUNNING_RECT,
             MOVE_BOARD,
         };
-
-        enum MODE
-        {
-            Pan = 0,
-            Select = 1
-        };
-
-        private System.Windows.Media.GeometryCollection _allDisplayGlobalFiducials = null ;
-        private System.Windows.Media.GeometryCollection _allDisplayLocalFiducials = null;
-        private List<PlxFiducialViewModel> _allLocalFiducials = null;
-        private List<PlxBoardViewModel> _selectedBoards = null;
-
-        private TransformParameter _transformParam;
-
-        private CoordinateSystem _coorSys;
-        private static double PixelPerMicron;
-        private Point _coorSysReferencePt;
-        private CartesianRect _coorSysBound;
-        private MODE _mode;
-        private bool _ignoreComponentPropChanged;
-        private SaveProgramAs _savePorgramUI = null;
-        private PlxFileParser _plxFile = null;
-
-        private string message4 = null;
-
-        public LiveCadVisualizer()
-        {
-            InitializeComponent();
-        }                
 
         /// <summary>
         /// Triggered after after button delete local fiducial is clicked

@@ -15,21 +15,14 @@ using System.Windows.Data;
 using Microsoft.Win32;
 
 using EvtaRix.DataLayer;
-using JPBusinessLayerM.IO;
-using JPBusinessLayerM.PanelModel;
-using JPBusinessLayerM.Cad;
 using JPBusinessLayerM.Plx;
-using JPBusinessLayerM.DbOperation;
 using JPBusinessLayerM.Core;
 using JPBusinessLayerM.Application;
-using JPBusinessLayerM.Cad.ImportProcess;
-using JPBusinessLayerM.Login;
-using EvtaRix.BusinessLayer;
 using System.Windows.Controls.Primitives;
 
 #endregion
 
-namespace MilaRex.CustomUC
+namespace JPGui.CustomUC
 {
     /// <summary>
     /// LiveCADVisualizer.xaml 的交互逻辑

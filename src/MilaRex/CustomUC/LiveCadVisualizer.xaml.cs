@@ -2,14 +2,8 @@ using JPBusinessLayer;
 using JPBusinessLayerM;
 using JPBusinessLayerM.Algorithm;
 using JPBusinessLayerM.Application;
-using JPBusinessLayerM.Communication;
 using JPBusinessLayerM.Core;
-using JPBusinessLayerM.JMIT;
-using JPBusinessLayerM.Linescan;
-using JPBusinessLayerM.Machine;
 using JPBusinessLayerM.Plx;
-using JPBusinessLayerM.Reticle;
-using JPBusinessLayerM.RtmService;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -24,7 +18,7 @@ using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.Resources;
 
-namespace MilaRex.CustomUC
+namespace JPGui.CustomUC
 {
     /// <summary>
     /// Interaction logic for LiveCadVisualizer.xaml
@@ -299,8 +293,11 @@ namespace MilaRex.CustomUC
                 DataGrid_PlxGlobalFiducial.ItemsSource = _plxFile.Panel.Fiducials;
                 DataGrid_PlxLocalFiducial.ItemsSource = _allLocalFiducials;
 
-                // re-init coordinate system boundary
-                _ReInitCoordinateSystem();
+                // re-init coordinate system boundary, from the board image when one is shown
+                if (ImageTuning.ImageSource != null)
+                    _ReInitCoordinateSystemWithImage((BitmapImage)ImageTuning.ImageSource);
+                else
+                    _ReInitCoordinateSystem();
 
                 // Skip File
                 string substr = _plxFile.RawPlxFile.ToString().Remove(_plxFile.RawPlxFile.ToString().Count() - 4, 4);
@@ -400,6 +397,86 @@ namespace MilaRex.CustomUC
         {
             _LoadImage(path);
         }
+
+        /// <summary>
+        /// load PLX over the board image that Scan Board saved for the program
+        /// (C:\drarotix\evtarix\boardimage\&lt;program&gt;\&lt;program&gt;.jpg, or its -resize.jpg copy
+        /// when the full image was above the size limit); without an image the CAD is shown alone
+        /// </summary>
+        /// <param name="plxFile">PLX file</param>
+        public void LoadPlxWithImage(PlxFileParser plxFile)
+        {
+            string imagePath = @"C:\drarotix\evtarix\boardimage\" + plxFile.ProgramName + @"\" + plxFile.ProgramName;
+            Clear();
+            // a resized copy left by an earlier, larger scan is older than the image: not used
+            if (System.IO.File.Exists(imagePath + "-resize.jpg")
+                && System.IO.File.GetLastWriteTime(imagePath + "-resize.jpg") >= System.IO.File.GetLastWriteTime(imagePath + ".jpg"))
+            {
+                _LoadImage(imagePath + "-resize.jpg");
+            }
+            else if (System.IO.File.Exists(imagePath + ".jpg"))
+            {
+                _LoadImage(imagePath + ".jpg");
+            }
+            LoadPlx(plxFile);
+        }
+
+        /// <summary>
+        /// save the image-to-CAD affine matrix beside the .plx, as &lt;program&gt;.matrix: two lines
+        /// "R1C1 R1C2 R1C3" and "R2C1 R2C2 R2C3" (invariant culture)
+        /// </summary>
+        public void SaveMatrix()
+        {
+            if (_plxFile == null || _plxFile.RawPlxFile == "")
+            {
+                return;
+            }
+
+            string file = System.IO.Path.ChangeExtension(_plxFile.RawPlxFile, ".matrix");
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.InvariantCulture;
+            System.IO.File.WriteAllLines(file, new string[]
+            {
+                string.Format(culture, "{0} {1} {2}", _affineMatrix.R1C1, _affineMatrix.R1C2, _affineMatrix.R1C3),
+                string.Format(culture, "{0} {1} {2}", _affineMatrix.R2C1, _affineMatrix.R2C2, _affineMatrix.R2C3)
+            });
+            MessageBox.Show("Matrix saved : " + file);
+        }
+
+        /// <summary>
+        /// load the affine matrix that SaveMatrix wrote for the program and redraw what it places
+        /// </summary>
+        public void LoadMatrix()
+        {
+            if (_plxFile == null || _plxFile.RawPlxFile == "")
+            {
+                return;
+            }
+
+            string file = System.IO.Path.ChangeExtension(_plxFile.RawPlxFile, ".matrix");
+            if (!System.IO.File.Exists(file))
+            {
+                MessageBox.Show("Matrix file not found : " + file);
+                return;
+            }
+
+            try
+            {
+                string[] lines = System.IO.File.ReadAllLines(file);
+                double[] r1 = lines[0].Split(' ').Select(v => double.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                double[] r2 = lines[1].Split(' ').Select(v => double.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+
+                // the matrix is the one that takes (0,0), (1,0) and (0,1) where it took them
+                JPBusinessLayer.Imaging.AffineMatrix matrix = new JPBusinessLayer.Imaging.AffineMatrix();
+                matrix.CalculateAffineMatrix(new Point(r1[2], r2[2]), new Point(r1[0] + r1[2], r2[0] + r2[2]), new Point(r1[1] + r1[2], r2[1] + r2[2]),
+                                             new Point(0, 0), new Point(1, 0), new Point(0, 1));
+                _affineMatrix = matrix;
+                _DrawOrigin();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Unable to load matrix file " + file + ", error : " + ex.Message);
+            }
+        }
         /// <summary>
         /// set the CAD visualizer to be view only mode
         /// all editing functions will be prohibited
@@ -410,6 +487,32 @@ namespace MilaRex.CustomUC
         #endregion
 
         #region misc
+        /// <summary>
+        /// The .skip file lists the components the inspection skips, one reference designator a
+        /// line; every component carrying one (on each board) goes into _skipComponentList, keyed
+        /// "BoardId:RefDes" as the drawing labels it. Without the file nothing is skipped.
+        /// </summary>
+        private void ReadSkipFile(string file)
+        {
+            _skipComponentList.Clear();
+            if (!System.IO.File.Exists(file))
+            {
+                return;
+            }
+
+            foreach (string line in System.IO.File.ReadAllLines(file))
+            {
+                string refdes = line.Trim();
+                foreach (PlxComponentViewModel component in _allComponents)
+                {
+                    if (refdes != "" && component.Contain(refdes))
+                    {
+                        _skipComponentList[component.BoardId + ":" + refdes] = component;
+                    }
+                }
+            }
+        }
+
         private void _CalculateComponentBound(PlxComponentViewModel plxComponent)
         {
             int actualWidth = DefaultDisplayComponentSize;
@@ -698,6 +801,23 @@ namespace MilaRex.CustomUC
             GeometryGroup_Component.Children = _allDisplayComponents;
             GeometryGroup_ComponentOrientation.Children = _displayedComponentOrientations;
             GeometryGroup_ComponentRefdes.Children = _displayedComponentRefdes;
+        }
+
+        /// <summary>
+        /// draw the fiducial target: a square of the fiducial size with a cross, centred on the
+        /// point (drawing units); clear drops the targets drawn before
+        /// </summary>
+        private void _DrawTarget(Point position, bool clear)
+        {
+            if (clear)
+            {
+                _targetGeometry.Clear();
+            }
+
+            double half = DefaultDisplayFiducialSize * 0.5 * PixelPerMicron;
+            _targetGeometry.Add(new RectangleGeometry(new Rect(position.X - half, position.Y - half, half * 2, half * 2)));
+            _targetGeometry.Add(new LineGeometry(new Point(position.X - half, position.Y), new Point(position.X + half, position.Y)));
+            _targetGeometry.Add(new LineGeometry(new Point(position.X, position.Y - half), new Point(position.X, position.Y + half)));
         }
         #endregion
     }

@@ -394,9 +394,9 @@ namespace JPGui.CustomUC.BoardImageManager
         void Set_Language()
         {
             // With no language set, the XAML default English texts remain.
-            if (JPInterProcessCOM.LanguageSetting.StrLanguage != null)
+            if (LanguageSetting.StrLanguage != null)
             {
-                System.Resources.ResourceManager RM = new System.Resources.ResourceManager(JPInterProcessCOM.LanguageSetting.StrLanguage, typeof(MainWindow).Assembly);
+                System.Resources.ResourceManager RM = new System.Resources.ResourceManager(LanguageSetting.StrLanguage, typeof(MainWindow).Assembly);
                 TextBlock_BoardLiveImage.Text = RM.GetString("BoardLiveImager_Title");
                 TextBlock_ScanImageControl.Text = RM.GetString("ScanImageControl_Title");
                 Button_ScanBoard.Content = RM.GetString("BoardLiveImager_btnScanBoard");
