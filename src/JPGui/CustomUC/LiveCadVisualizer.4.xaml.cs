@@ -2,6 +2,7 @@ using JPBusinessLayerM;
 using JPBusinessLayerM.Core;
 using JPBusinessLayerM.Plx;
 using Microsoft.Win32;
+using PluginContracts;
 using System;
 using System.Collections.Generic;
 using System.IO;

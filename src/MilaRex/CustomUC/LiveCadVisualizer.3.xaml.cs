@@ -430,6 +430,53 @@ namespace JPGui.CustomUC
             _InvalidateDisplayImages();
         }
 
+        /// <summary>
+        /// Selects the tree nodes of these components and opens their part number categories, so
+        /// the tree follows a selection made on the drawing or in the grid; each node selected
+        /// raises TreeViewSelectedItemChanged, which highlights it.
+        /// </summary>
+        private void SetTreeViewSelectedItem(List<PlxComponentViewModel> components)
+        {
+            if (viewModel == null)
+                return;
+
+            foreach (CadComponentCategories category in viewModel.Categories)
+            {
+                foreach (CadComponentRefDesViewModel refDes in category.RefDes)
+                {
+                    if (components.Contains(refDes.Component))
+                    {
+                        category.IsExpanded = true;
+                        // a node still marked selected from before is selected anew to raise the event
+                        refDes.IsSelected = false;
+                        refDes.IsSelected = true;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Lists the components of the .skip file under their own "Skip" category, after the part
+        /// number categories of the inspected components.
+        /// </summary>
+        private void _UpdateSkipComponentTreeView()
+        {
+            if (_skipComponentList.Count == 0)
+                return;
+
+            List<PlxComponentViewModel> skipComponents = _skipComponentList.Values.ToList();
+            List<CadComponentCategories> categories = CadComponentTreeViewItemData.getCategories(_allComponents.Except(skipComponents).ToList());
+            CadComponentCategories skipCategory = new CadComponentCategories("Skip");
+            foreach (PlxComponentViewModel component in skipComponents)
+            {
+                skipCategory.RefDes.Add(new CadComponentRefDesViewModel(component));
+            }
+            categories.Add(skipCategory);
+
+            viewModel = new CadComponentTreeViewModel(categories, _allComponents);
+            CadTreeViewGrid.DataContext = viewModel;
+        }
+
         private static void ClearTreeViewSelection(TreeView tv)
         {
             if (tv != null)
