@@ -1,4 +1,3 @@
-using JPGui.Helper;
 
 namespace JPGui.CustomUC.MultipleBoard
 {
