@@ -437,18 +437,14 @@ namespace JPGui.CustomUC
         /// </summary>
         private void SetTreeViewSelectedItem(List<PlxComponentViewModel> components)
         {
-            if (viewModel == null)
-                return;
-
+            HashSet<PlxComponentViewModel> selected = new HashSet<PlxComponentViewModel>(components);
             foreach (CadComponentCategories category in viewModel.Categories)
             {
                 foreach (CadComponentRefDesViewModel refDes in category.RefDes)
                 {
-                    if (components.Contains(refDes.Component))
+                    if (selected.Contains(refDes.Component))
                     {
                         category.IsExpanded = true;
-                        // a node still marked selected from before is selected anew to raise the event
-                        refDes.IsSelected = false;
                         refDes.IsSelected = true;
                     }
                 }
