@@ -10,7 +10,6 @@ namespace JPGui.CustomUC
     using System.Windows.Input;
     using System.Windows.Shapes;
     using JPBusinessLayerM.Core;
-    using JPBusinessLayerM.Config;
     using JPBusinessLayerM.Plx;
     using JPBusinessLayerM.Algorithm;
     using EvtaRix.DataLayer;
@@ -2034,11 +2033,11 @@ namespace JPGui.CustomUC
                     if (_plxFile.Panel.Boards == null)
                         return;
 
-                    // Picking only works inside the highlighted board. HighLightBoard or
-                    // HighLightComponent must have been called first.
+                    // Picking only works inside the highlighted board, so nothing is picked until
+                    // HighLightBoard or HighLightComponent has been called.
                     PlxBoardViewModel firstSelectedBoard = _highlightedBoard;
 
-                    if (_IsPointInRect(mousePos, firstSelectedBoard.BoardBound))
+                    if (firstSelectedBoard != null && _IsPointInRect(mousePos, firstSelectedBoard.BoardBound))
                     {
 
 

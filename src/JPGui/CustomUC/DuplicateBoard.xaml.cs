@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Windows.Threading;
 using JPBusinessLayer;
 using JPCore;
-using JPDataLayer;
 
 
 namespace JPGui.CustomUC

@@ -1,4 +1,3 @@
-
 namespace JPGui.CustomUC.MultipleBoard
 {
     /// <summary>

@@ -6,13 +6,8 @@ using System.Resources;
 using JPBusinessLayerM.Plx;
 using System.Windows;
 
-using JPCore.Enum;
-using JPCore.ViewModels;
-using JPInterProcessCOM.JPAcquisitionModuleService;
-using JPBusinessLayerM.Imaging.ImageAcquisition.XmlDefinition;
 using JPBusinessLayerM.Imaging;
 using JPBusinessLayer.Imaging;
-using JPBusinessLayer.Tasks;
 using JPBusinessLayerM;
 
 

@@ -1,5 +1,4 @@
 using JPBusinessLayerM.Plx;
-using JPBusinessLayerM.Settings;
 using System;
 using System.Text;
 using System.Windows;

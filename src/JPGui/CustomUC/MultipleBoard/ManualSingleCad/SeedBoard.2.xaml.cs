@@ -16,18 +16,6 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
 {
     public partial class SeedBoard : UserControl, IWizardWindow
     {
-        public enum TransformDegree
-        {
-            Deg90,
-            Deg180,
-            Deg270,
-        }
-
-        public struct TransformParameter
-        {
-            public TransformDegree TransformDegree;
-        }
-
         /// <summary>
         /// Sets the drawing cache.
         /// </summary>

@@ -10,17 +10,11 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.IO.Compression;
 
-using JPGui.CustomUC.TreeMenu;
-using JPGui.CustomUC.MappedComponentStackPanel;
-using JPGui.CustomUC.DisplayMagnification;
 
 using JPBusinessLayerM;
 using JPBusinessLayerM.Core;
 using JPBusinessLayerM.Plx;
 using JPBusinessLayer.Imaging;
-using JPBusinessLayer.Non_Volatile;
-using JPInterProcessCOM.Imaging;
-using JPInterProcessCOM.Hardware.Imaging;
 
 
 namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
@@ -558,6 +552,135 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
             double euclideanDistance = Math.Sqrt(xDiffSquare + yDiffSquare);
 
             return euclideanDistance;
+        }
+
+        private void OnButtonClick_DeleteBoard(object sender, RoutedEventArgs e)
+        {
+            _DeleteSelectedBoard();
+        }
+
+        /// <summary>
+        /// Removes the selected boards with their components and fiducials from the panel, the
+        /// grids and the drawing, after the operator confirms.
+        /// </summary>
+        private void _DeleteSelectedBoard()
+        {
+            try
+            {
+                if (_selectedBoards == null || _selectedBoards.Count == 0)
+                {
+                    return;
+                }
+                MessageBoxResult result = MessageBox.Show(message10 + _selectedBoards.Count.ToString() + message11,
+                    message12, MessageBoxButton.YesNo, MessageBoxImage.Question);
+                if (result == MessageBoxResult.No)
+                {
+                    return;
+                }
+
+                _ignoreComponentPropChanged = true;
+                CartesianRect oldPanelBound = _plxFile.Panel.PanelBound.Clone();
+
+                foreach (PlxBoardViewModel board in _selectedBoards)
+                {
+                    foreach (PlxComponentViewModel component in board.Components)
+                    {
+                        _allComponents.Remove(component);
+                        _allDisplayComponents.Remove(component.DisplayGeometry);
+                        _allCacheComponentOrientations.Remove(component.DisplayOrientation);
+                        _displayedComponentOrientations.Remove(component.DisplayOrientation);
+                        _allCacheComponentRefdes.Remove(component.DisplayRefdes);
+                        _displayedComponentRefdes.Remove(component.DisplayRefdes);
+                    }
+                    foreach (PlxFiducialViewModel fiducial in board.Fiducials)
+                    {
+                        _allLocalFiducials.Remove(fiducial);
+                        _allDisplayLocalFiducials.Remove(fiducial.DisplayFiducial);
+                    }
+                    _allDisplayBoards.Remove(board.DisplayGeometry);
+                    _allDisplayBoardsNo.Remove(board.DisplayTextGeometry);
+                    _plxFile.Panel.Boards.Remove(board);
+                }
+                _selectedDisplayBoards.Clear();
+                _selectedBoards.Clear();
+
+                DataGrid_PlxLocalFiducial.CommitEdit();
+                DataGrid_PlxLocalFiducial.Items.Refresh();
+                DataGrid_PlxComponents.CommitEdit();
+                DataGrid_PlxComponents.Items.Refresh();
+
+                // Only the panel bound can change; when it does, the coordinate system and every
+                // drawing follow it.
+                _CalculatePanelBound(_plxFile.Panel);
+                if (oldPanelBound.Left != _plxFile.Panel.PanelBound.Left || oldPanelBound.Top != _plxFile.Panel.PanelBound.Top ||
+                    oldPanelBound.Right != _plxFile.Panel.PanelBound.Right || oldPanelBound.Bottom != _plxFile.Panel.PanelBound.Bottom)
+                {
+                    _CalculateCoordinateSysBound();
+                    int width = (int)((_coorSysBound.Right - _coorSysBound.Left) * PixelPerMicron);
+                    int height = (int)((_coorSysBound.Top - _coorSysBound.Bottom) * PixelPerMicron);
+                    _coorSys.InitCoordinateSystem(width, height, width, height, displayRectangle.ActualWidth, displayRectangle.ActualHeight);
+
+                    _DrawOrigin();
+                    _RedrawPanel(_plxFile.Panel);
+                    _DrawFiducials();
+                    _DrawBoard();
+                    _DrawBoardNo();
+                    foreach (PlxBoardViewModel board in _plxFile.Panel.Boards)
+                    {
+                        foreach (PlxComponentViewModel component in board.Components)
+                        {
+                            _RedrawComponent(component);
+                        }
+                    }
+                    _DrawRuller();
+                    _DrawArrow();
+                    _DrawArrowText();
+                    _InvalidatePenThickness();
+                    _ReloadRefDesTextDisplay();
+                    _InvalidateDisplayImages();
+                }
+                _ignoreComponentPropChanged = false;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(message13 + ex.Message);
+                _ignoreComponentPropChanged = false;
+            }
+        }
+
+        /// <summary>
+        /// Adds the boards of another program, picked in AddPlxFile, after the panel's boards;
+        /// they are numbered on from the present ones, like duplicated boards, and the panel is
+        /// drawn again.
+        /// </summary>
+        private void OnButtonClick_AddPlxFile(object sender, RoutedEventArgs e)
+        {
+            AddPlxFile addPlxFile = new AddPlxFile();
+            addPlxFile.ShowDialog();
+            // PlxFile is null when the window was closed without adding a file.
+            if (addPlxFile.PlxFile == null)
+            {
+                return;
+            }
+
+            int numberId = _allComponents.Count;
+            int fiducialNumberId = _allLocalFiducials.Count;
+            foreach (PlxBoardViewModel board in addPlxFile.PlxFile.Panel.Boards)
+            {
+                int boardId = _plxFile.Panel.Boards.Count + 1;
+                foreach (PlxComponentViewModel component in board.Components)
+                {
+                    component.BoardId = boardId;
+                    component.NumberId = ++numberId;
+                }
+                foreach (PlxFiducialViewModel fiducial in board.Fiducials)
+                {
+                    fiducial.BoardId = boardId;
+                    fiducial.NumberId = ++fiducialNumberId;
+                }
+                _plxFile.Panel.Boards.Add(board);
+            }
+            LoadPlx(_plxFile);
         }
     }
 }

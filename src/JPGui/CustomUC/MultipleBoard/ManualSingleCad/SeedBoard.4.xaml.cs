@@ -14,11 +14,6 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
     using JPBusinessLayerM.Application;
     using JPBusinessLayerM.Core;
     using JPBusinessLayerM.Plx;
-    using JPCore.Database;
-    using JPCore.Language;
-
-    using JPGui.V510;
-    using JPGui.V510.Algorithms;
 
     /// <summary>
     /// Interaction logic for SeedBoard.xaml.
@@ -160,9 +155,10 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
                                             // component's geometry is added, which keeps the
                                             // numbers sequential across boards.
                                             newBoard.Components[k].NumberId = _allDisplayComponents.Count + 1;
-                                            // The bound must be computed before DisplayGeometry is
-                                            // added to the display list below.
+                                            // The bound must be computed before the copy is drawn;
+                                            // its shapes are then added to the display lists below.
                                             _CalculateComponentBound(newBoard.Components[k]);
+                                            _RedrawComponent(newBoard.Components[k]);
 
                                             _allDisplayComponents.Add(newBoard.Components[k].DisplayGeometry);
                                             _allCacheComponentOrientations.Add(newBoard.Components[k].DisplayOrientation);
@@ -311,6 +307,7 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
                                         newBoard.Components[j].NumberId = _allDisplayComponents.Count + 1;
 
                                         _CalculateComponentBound(newBoard.Components[j]);
+                                        _RedrawComponent(newBoard.Components[j]);
                                         _allDisplayComponents.Add(newBoard.Components[j].DisplayGeometry);
                                         _allCacheComponentOrientations.Add(newBoard.Components[j].DisplayOrientation);
                                         newBoard.Components[j].DisplayRefdes = new RectangleGeometry();
@@ -450,6 +447,7 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
                                         newBoard.Components[j].NumberId = _allDisplayComponents.Count + 1;
 
                                         _CalculateComponentBound(newBoard.Components[j]);
+                                        _RedrawComponent(newBoard.Components[j]);
                                         _allDisplayComponents.Add(newBoard.Components[j].DisplayGeometry);
                                         _allCacheComponentOrientations.Add(newBoard.Components[j].DisplayOrientation);
                                         newBoard.Components[j].DisplayRefdes = new RectangleGeometry();
@@ -767,5 +765,246 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
         {
             this._ZoomOutGraphic();
         }
+
+        #region Mouse Event
+
+        private void ViewGrid_SizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            // The coordinate system follows the new viewport size, then pens and images are
+            // redrawn to match.
+            _coorSys.UpdateGridSize(displayRectangle.ActualWidth, displayRectangle.ActualHeight);
+            _InvalidatePenThickness();
+            _InvalidateDisplayImages();
+        }
+
+        private void onMouseMove_displayRectangle(object sender, MouseEventArgs e)
+        {
+            Point mousePos = e.GetPosition(displayRectangle);
+            // Right-drag always pans; left-drag pans only in Pan mode. The first move after a load
+            // has no previous position to pan from.
+            if ((e.RightButton == MouseButtonState.Pressed && !_firstMouseMove) ||
+                (e.LeftButton == MouseButtonState.Pressed && !_firstMouseMove && _mode == MODE.Pan))
+            {
+                _coorSys.PanImage(mousePos.X - _prevMouse.X, mousePos.Y - _prevMouse.Y);
+                _prevMouse = mousePos;
+                _InvalidateDisplayImages();
+            }
+            else if (mousePos.X < _coorSys.CurImageRect.Left || mousePos.X > _coorSys.CurImageRect.Right ||
+                     mousePos.Y < _coorSys.CurImageRect.Top || mousePos.Y > _coorSys.CurImageRect.Bottom)
+            {
+                displayRectangle.Cursor = Cursors.Arrow;
+            }
+            else
+            {
+                displayRectangle.Cursor = Cursors.Cross;
+                // Pixels back to microns, shown in millimetres with Y growing upward.
+                double x = _coorSys.OffsetX + (mousePos.X - _coorSys.RefPoint.X) * _coorSys.MoveRatio + _coorSysReferencePt.X;
+                double y = _coorSysReferencePt.Y - (_coorSys.OffsetY + (mousePos.Y - _coorSys.RefPoint.Y) * _coorSys.MoveRatio);
+                TextBlock_XLoc.Text = "X = " + Math.Round(x * CameraResolution * 0.001, 3).ToString() + " mm";
+                TextBlock_YLoc.Text = "Y = " + Math.Round(y * CameraResolution * 0.001, 3).ToString() + " mm";
+            }
+            _firstMouseMove = false;
+        }
+
+        private void OnMouseWheel_displayRectangle(object sender, MouseWheelEventArgs e)
+        {
+            Point mousePos = e.GetPosition(displayRectangle);
+            _ConvertToMapCoordinate(ref mousePos);
+            if (e.Delta > 0)
+            {
+                displayRectangle.Cursor = new Cursor(new MemoryStream(JPGui.Properties.Resources.Mouse_ZoomIn));
+                _coorSys.ZoomIn(mousePos.X, mousePos.Y);
+            }
+            else
+            {
+                displayRectangle.Cursor = new Cursor(new MemoryStream(JPGui.Properties.Resources.Mouse_ZoomOut));
+                _coorSys.ZoomOut(mousePos.X, mousePos.Y);
+            }
+            _InvalidateDisplayImages();
+            _InvalidatePenThickness();
+            _ReloadRefDesTextDisplay();
+        }
+
+        private void OnMouseRightButtonDown_displayRectangle(object sender, MouseButtonEventArgs e)
+        {
+            _prevMouse = e.GetPosition(displayRectangle);
+            displayRectangle.Cursor = new Cursor(new MemoryStream(JPGui.Properties.Resources.Mouse_Move));
+        }
+
+        private void OnMouseRightButtonUp_displayRectangle(object sender, MouseButtonEventArgs e)
+        {
+            _ReloadRefDesTextDisplay();
+        }
+
+        private void OnMouseLeftButtonDown_displayRectangle(object sender, MouseButtonEventArgs e)
+        {
+            // Focus goes to the drawing so the key shortcuts reach it.
+            displayRectangle.Focus();
+            _prevMouse = e.GetPosition(displayRectangle);
+            displayRectangle.Cursor = new Cursor(new MemoryStream(JPGui.Properties.Resources.Mouse_Move));
+        }
+
+        /// <summary>
+        /// In Select mode a click on a component toggles it in the component selection; a click on
+        /// a board off its components toggles the board in the board selection that Locate, Move,
+        /// Duplicate, Rotate and Delete act on (Shift or Ctrl adds to it); a click off every board
+        /// clears both.
+        /// </summary>
+        private void OnMouseLeftButtonUp_displayRectangle(object sender, MouseButtonEventArgs e)
+        {
+            displayRectangle.Cursor = new Cursor(new MemoryStream(JPGui.Properties.Resources.Mouse_Cursor));
+            if (_mode == MODE.Pan)
+            {
+                _ReloadRefDesTextDisplay();
+                return;
+            }
+
+            // Screen point to microns, Y growing upward.
+            Point mousePos = e.GetPosition(displayRectangle);
+            mousePos.X = (_coorSys.OffsetX + (mousePos.X - _coorSys.RefPoint.X) * _coorSys.MoveRatio + _coorSysReferencePt.X) * CameraResolution;
+            mousePos.Y = (_coorSysReferencePt.Y - (_coorSys.OffsetY + (mousePos.Y - _coorSys.RefPoint.Y) * _coorSys.MoveRatio)) * CameraResolution;
+            bool toggle = Keyboard.Modifiers == ModifierKeys.Shift || Keyboard.Modifiers == ModifierKeys.Control;
+
+            bool boardFound = false;
+            foreach (PlxBoardViewModel board in _plxFile.Panel.Boards)
+            {
+                if (!_IsPointInRect(mousePos, board.BoardBound))
+                {
+                    continue;
+                }
+                boardFound = true;
+
+                PlxComponentViewModel component = board.Components.FirstOrDefault(c => _IsPointInRect(mousePos, c.ComponentBound));
+                if (component != null)
+                {
+                    _selectedDisplayBoards.Clear();
+                    _selectedBoards.Clear();
+                    if (_selectedDisplayComponents.Contains(component.DisplayGeometry))
+                    {
+                        _selectedDisplayComponents.Remove(component.DisplayGeometry);
+                        DataGrid_PlxComponents.SelectedItems.Remove(component);
+                    }
+                    else
+                    {
+                        if (!toggle)
+                        {
+                            _selectedDisplayComponents.Clear();
+                            DataGrid_PlxComponents.SelectedItems.Clear();
+                        }
+                        _selectedDisplayComponents.Add(component.DisplayGeometry);
+                        DataGrid_PlxComponents.SelectedItems.Add(component);
+                    }
+                    continue;
+                }
+
+                _selectedDisplayComponents.Clear();
+                DataGrid_PlxComponents.SelectedItems.Clear();
+                if (_selectedBoards.Contains(board))
+                {
+                    _selectedDisplayBoards.Remove(board.DisplayGeometry);
+                    _selectedBoards.Remove(board);
+                }
+                else
+                {
+                    if (!toggle)
+                    {
+                        _selectedDisplayBoards.Clear();
+                        _selectedBoards.Clear();
+                    }
+                    _selectedDisplayBoards.Add(board.DisplayGeometry);
+                    _selectedBoards.Add(board);
+                }
+            }
+
+            if (!boardFound)
+            {
+                _selectedDisplayBoards.Clear();
+                _selectedBoards.Clear();
+                _selectedDisplayComponents.Clear();
+                DataGrid_PlxComponents.SelectedItems.Clear();
+            }
+        }
+
+        #endregion
+
+        #region UI related methods
+
+        private void _InvalidateDisplayImages()
+        {
+            ComponentDrawingBrush.Viewbox = new Rect(_coorSys.OffsetX, _coorSys.OffsetY, _coorSys.CurWidth, _coorSys.CurHeight);
+        }
+
+        /// <summary>
+        /// Shows orientation dots and refdes only when Magnify &lt; 0.4, and only for components
+        /// whose centre is in the visible window.
+        /// </summary>
+        private void _ReloadRefDesTextDisplay()
+        {
+            _displayedComponentOrientations.Clear();
+            _displayedComponentRefdes.Clear();
+
+            if (_coorSys.Magnify < 0.4)
+            {
+                Rect viewRect = new Rect(_coorSys.OffsetX - _coorSys.RefPoint.X * _coorSys.MoveRatio,
+                                         _coorSys.OffsetY - _coorSys.RefPoint.Y * _coorSys.MoveRatio,
+                                         _coorSys.ViewWindowActualWidth * _coorSys.MoveRatio,
+                                         _coorSys.ViewWindowActualHeight * _coorSys.MoveRatio);
+                // Index j matches the orientation and refdes caches, which are filled in the same
+                // order as the component geometries.
+                for (int j = 0; j < _allDisplayComponents.Count; j++)
+                {
+                    Rect rect = ((RectangleGeometry)_allDisplayComponents[j]).Rect;
+                    double xPos = rect.X + rect.Width / 2;
+                    double yPos = rect.Y + rect.Height / 2;
+                    if (xPos > viewRect.Left && xPos < viewRect.Right && yPos > viewRect.Top && yPos < viewRect.Bottom)
+                    {
+                        _displayedComponentOrientations.Add(_allCacheComponentOrientations[j]);
+                        _displayedComponentRefdes.Add(_allCacheComponentRefdes[j]);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Sets each pen thickness to MoveRatio, so lines stay about one screen pixel wide at any
+        /// zoom. The frozen pens are cloned, changed and frozen again.
+        /// </summary>
+        private void _InvalidatePenThickness()
+        {
+            GeometryDrawing[] drawings =
+            {
+                ComponentGeometryDrawing, GlobalFiducialGeometryDrawing, LocalFiducialGeometryDrawing, BoardGeometryDrawing,
+                PanelGeometryDrawing, OriginGeometryDrawing, RullerGeometryDrawing, ArrowGeometryDrawing,
+                ArrowTextGeometryDrawing, SelectedComponentGeometryDrawing
+            };
+            foreach (GeometryDrawing drawing in drawings)
+            {
+                Pen pen = drawing.Pen.Clone();
+                pen.Thickness = _coorSys.MoveRatio;
+                pen.Freeze();
+                drawing.Pen = pen;
+            }
+        }
+
+        /// <summary>
+        /// Screen point to image pixels: offset from the view reference, scaled by MoveRatio, then
+        /// shifted by the view offset.
+        /// </summary>
+        private void _ConvertToMapCoordinate(ref Point mousePosition)
+        {
+            mousePosition.X = (mousePosition.X - _coorSys.RefPoint.X) * _coorSys.MoveRatio + _coorSys.OffsetX;
+            mousePosition.Y = (mousePosition.Y - _coorSys.RefPoint.Y) * _coorSys.MoveRatio + _coorSys.OffsetY;
+        }
+
+        /// <summary>
+        /// CAD rect with Y up: a point is inside when Bottom &lt;= Y &lt;= Top; edges count as
+        /// inside.
+        /// </summary>
+        private bool _IsPointInRect(Point p, CartesianRect r)
+        {
+            return !(p.X < r.Left || p.X > r.Right || p.Y > r.Top || p.Y < r.Bottom);
+        }
+
+        #endregion
     }
 }

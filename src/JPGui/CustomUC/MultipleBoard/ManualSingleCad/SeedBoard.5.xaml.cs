@@ -1,28 +1,12 @@
-using ObreTra.JPGui.CustomDataType;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using JPCore.BusinessLayer.Plx;
-using JPCore.BusinessLayer.FileFormat;
 using Forms = System.Windows.Forms;
-using JPCore.DataLayer;
-using JPCore.FileFormat.Plx;
-using JPCore.JPToolManager.GraphToolManager;
-using JPCore.Business.Room;
-using JPCore.Application;
 using JPGui.CustomUC.MultipleBoard.ManualSingleCad;
-using JPGui.Configuration.Resource;
-using ObreTra.JPGui.JPEventArgs;
 using PluginContracts;
-using JPCore.FileFormat.Pkg;
-using JPCore.BusinessLayer.Pkg;
-using JPUpdatePLXManager;
-using JPCore.Common.EventArgs;
-using JPCore.BusinessLayer.StageSystem;
-using JPCore.Business.Head;
 
 namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
 {
@@ -404,6 +388,36 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
                 case Key.Separator:
                     break;
             }
+        }
+
+        private void DataGrid_MouseRightButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            if (this.ContextMenu != null)
+            {
+                this.ContextMenu.IsOpen = true;
+            }
+        }
+
+        /// <summary>
+        /// Turns an orientation by the given degrees, clockwise adding and anticlockwise
+        /// subtracting, kept within 0..359.
+        /// </summary>
+        private int _Rotate(int currectDegree, int rotation, bool clockwise)
+        {
+            if (!clockwise)
+            {
+                rotation = -rotation;
+            }
+            int value = currectDegree + rotation;
+            if (value >= 360)
+            {
+                value -= 360;
+            }
+            if (value < 0)
+            {
+                value = 360 + value;
+            }
+            return value;
         }
     }
 }

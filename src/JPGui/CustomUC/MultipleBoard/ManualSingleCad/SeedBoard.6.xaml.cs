@@ -1,24 +1,14 @@
 using System.Windows;
 using System.Windows.Controls;
 using JPBusinessLayerM.Plx;
-using JPCore.ViewModels;
-using JPGui.CustomDialog;
 using JPBusinessLayerM.Imaging;
 using System.Windows.Forms;
-using JPBusinessLayer.Tasks;
-using JPGui.CustomUC.Fiducial;
 using JPBusinessLayer;
 using System.Resources;
-using JPBusinessLayerM.Imaging.ImageAcquisition;
-using JPBusinessLayerM.Imaging.ImageAcquisition.XmlDefinition;
-using JPCore.Enum;
 using System.Windows.Media.Effects;
 using JPBusinessLayerM;
-using JPBusinessLayerM.CameraAcquisition.ModuleProperty;
 using JPGui;
 using System.Windows.Threading;
-using JPCore.EventClasses;
-using JPInterProcessCOM.JPAcquisitionModuleService;
 using JPGui.CustomUC.MultipleBoard;
 
 namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad

@@ -1,5 +1,4 @@
 using JPBusinessLayer;
-using JPBusinessLayer.Base.Imaging;
 using JPBusinessLayer.Imaging;
 using JPBusinessLayerM.Algorithm;
 using JPBusinessLayerM.Core;

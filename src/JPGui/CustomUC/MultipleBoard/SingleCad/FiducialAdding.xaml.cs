@@ -10,7 +10,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Resources;
 
-using JPInterProcessCOM.Vision2DInterface;
 
 namespace JPGui.CustomUC.MultipleBoard.SingleCad
 {
@@ -21,7 +20,7 @@ namespace JPGui.CustomUC.MultipleBoard.SingleCad
     {
         #region Private Members
         private MultiBoardGenerator _generator;
-        private CadVisualizer_SelectObject _cadVisualizer;
+        private CadVisualizer_SingleCad _cadVisualizer;
         private PlxFileParser _plxParser;
         private MapFiducial _mapFiducial;
 
@@ -97,7 +96,7 @@ namespace JPGui.CustomUC.MultipleBoard.SingleCad
                 _plxParser.Panel.Boards.Add(newboard);
             }
 
-            _cadVisualizer = new CadVisualizer_SelectObject();
+            _cadVisualizer = new CadVisualizer_SingleCad();
             _cadVisualizer.LoadPlx(_plxParser);
             _cadVisualizer.SetViewOnly(true);
             CadVisualizer_UserControl.Content = _cadVisualizer;
@@ -109,7 +108,7 @@ namespace JPGui.CustomUC.MultipleBoard.SingleCad
 
             // A component picked in the CAD view feeds the fiducial mapper, whose gantry result
             // comes back through _FiducialMapped.
-            this._cadVisualizer.OnComponentSelected += new CadVisualizer_SelectObject.OnComponentSelectedHandler(this._mapFiducial.ComponentSelected);
+            this._cadVisualizer.OnComponentSelected += new CadVisualizer_SingleCad.OnComponentSelectedHandler(this._mapFiducial.ComponentSelected);
             this._mapFiducial.OnFiducialMapped += new MapFiducial.OnFiducialMappedHandler(this._FiducialMapped);
 
             // Captured once on load; the transform must already exist, since _FiducialMapped uses

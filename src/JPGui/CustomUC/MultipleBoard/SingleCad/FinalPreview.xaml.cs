@@ -3,7 +3,6 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using Systems.Windows.PlugIns;
 using JPBusinessLayerM.Plx;
 using System.IO;
 using System.Windows.Resources;

@@ -10,7 +10,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Resources;
 
-using JPInterProcessCOM.Vision2DInterface;
 namespace JPGui.CustomUC.MultipleBoard.SingleCad
 {
     /// <summary>

@@ -3,7 +3,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace MilaRex.CustomUC.MultipleBoard.ManualSingleCad
+namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
 {
     /// <summary>
     /// BoardDuplicate.xaml 的互動邏輯

@@ -4,13 +4,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using JPBusinessLayerM.Plx;
-using JPCore;
-using MilaRex.Core.JPLocalization;
 using JPBusinessLayerM.Core;
-using MilaRex.Properties;
-using StandardWindow = MilaRex.WPF.Window;
 
-namespace MilaRex.CustomUC.MultipleBoard.ManualSingleCad
+namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
 {
     /// <summary>
     /// Interaction logic for SeedBoard.xaml
