@@ -383,7 +383,7 @@ namespace JPGui.CustomUC
 			if (this.DataGrid_PlxComponents.SelectedItems.Count > 0 && !this._dragSelect && this.DataGrid_PlxComponents.SelectedItems.Count > 0 && !this._inTreeView && this.DataGrid_PlxComponents.SelectedItems.Count > 0 && !this._textboxSearch)
 			{
 				this.TreeViewSelectedItems = new List<PlxComponentViewModel>();
-				if (Keyboard.Modifiers != ModifierKeys.Shift && Keyboard.Modifiers != ModifierKeys.Control)
+				if (Keyboard.Modifiers != ModifierKeys.Shift || Keyboard.Modifiers != ModifierKeys.Control)
 				{
 					this._selectedDisplayBoards.Clear();
 					this._selectedDisplayComponents.Clear();
