@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Runtime.InteropServices;
 using JPCore.Imaging;
 using System.IO;
-using JPBusinessLayerM.Setting.RuleViewer;
 using System.Data;
 using JPBusinessLayerM.Application;
 using System.Drawing;
@@ -171,6 +170,19 @@ namespace Optical_Color_Inspection
         }
 
 
+
+        /// <summary>
+        /// The engine's current colour frame (its red, green and blue planes) as a 24-bit bitmap.
+        /// </summary>
+        public static Bitmap GetVRAMImage()
+        {
+            System.Windows.Media.Imaging.BitmapSource frame = V510Machine.Instance.ImageStore.GetCurrentViewImage().GetColorBitmap();
+            Bitmap bitmap = new Bitmap(frame.PixelWidth, frame.PixelHeight, PixelFormat.Format24bppRgb);
+            BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.WriteOnly, PixelFormat.Format24bppRgb);
+            frame.CopyPixels(System.Windows.Int32Rect.Empty, bits.Scan0, bits.Stride * bits.Height, bits.Stride);
+            bitmap.UnlockBits(bits);
+            return bitmap;
+        }
 
         public static void ReadVRAMINI()
         {

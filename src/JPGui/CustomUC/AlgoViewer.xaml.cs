@@ -11,8 +11,8 @@ namespace JPGui.CustomUC
     public partial class AlgoViewer : Window
     {
         /// <summary>
-        /// The visualizer is created and given the model, but it is not attached to this window's
-        /// content here.
+        /// The visualizer is created and given the model; its view becomes this window's content
+        /// and its own window is never shown.
         /// </summary>
         private AlgoVisualizer _algoVisualizer;
         public AlgoViewer(AlgoViewModel algoViewModel)
@@ -21,6 +21,11 @@ namespace JPGui.CustomUC
 
             _algoVisualizer = new AlgoVisualizer();
             _algoVisualizer.setModel(algoViewModel);
+
+            object view = _algoVisualizer.Content;
+            _algoVisualizer.Content = null;
+            _algoVisualizer.Close();
+            Content = view;
         }
     }
 }

@@ -17,21 +17,13 @@ using JPInterProcessCOM;
 using JPBusinessLayerM.Application;
 using Optical_Color_Inspection;
 using JPBusinessLayerM.Algorithm;
-using JPDataLayer.SettingFile;
 using System.Drawing.Imaging;
 using System.Drawing;
-using JPBusinessLayerM.Inspection;
-using JPBusinessLayerM.Util;
-using JPBusinessLayerM.Calibration;
-using JPBusinessLayerM.Machine.AOI;
-using JPBusinessLayerM.ImageProcessing.Common;
-using JPBusinessLayerM.ImageProcessing.PSH;
 using System.Collections.Generic;
 using System.Drawing.Drawing2D;
 using System.Resources;
 using JPGui.CustomUC;
 using JPBusinessLayerM;
-using JPBusinessLayerM.Inspection.InspectionObject;
 using V510Com.Common;
 using Point = System.Drawing.Point;
 
@@ -135,7 +127,7 @@ namespace JPGui.CustomUC
         private void onButtonClick_BreakLink(object sender, RoutedEventArgs e)
         {
             String name = V510Machine.Instance.V510ComWrapper.Database().GetCurrentDatabaseName();
-            bool hasLocalPLX = Program.AOIFileManager.HasLocalPLX("DemoBoard");
+            bool hasLocalPLX = JPBusinessLayerM.Program.AOIFileManager.HasLocalPLX("DemoBoard");
             // The database name is shown only when a local PLX for "DemoBoard" exists.
             if(hasLocalPLX)
                 Database_Name.Text = name;

@@ -9,12 +9,10 @@ using JPBusinessLayerM.Algorithm;
 using JPBusinessLayerM.Library;
 using System.IO;
 using System.Windows.Forms;
-using JPGui.CustomD;
 using MessageBox = System.Windows.MessageBox;
 using UserControl = System.Windows.Controls.UserControl;
 using TreeView = System.Windows.Controls.TreeView;
 using MenuItem = System.Windows.Controls.MenuItem;
-using JPBusinessLayerM.Algorithm.AlgoUtil;
 
 
 namespace JPGui.CustomUC.AlgoLibrary
@@ -100,7 +98,7 @@ namespace JPGui.CustomUC.AlgoLibrary
                 TreeView_Library.Items.Add(itemFolderNode);
             }
 
-            List<string> strFiles = new List<string>(Directory.GetFiles(_libraryRootPath));
+            List<string> strFiles = new List<string>(Directory.GetFiles(folderPath));
             foreach (var strFile in strFiles)
             {
                 if(Path.GetExtension(strFile) == ".dat")
@@ -427,7 +425,7 @@ namespace JPGui.CustomUC.AlgoLibrary
                 case ConflictModel.AlgoDeviceConflict:
                     foreach (var pair in algoDbManager.AlgoConflictManager.DeviceConflictAlgorithms)
                     {
-                        var model1 = new AlgoConflictListViewModel(ordinalCounter, 0, pair.Value.AlgoProgramPairs.Count, 0, pair.Value.AlgoProgramPairs);
+                        var model1 = new AlgoConflictListViewModel(ordinalCounter, pair.Value.AlgoProgramPairs.Count, 0, 0, pair.Value.AlgoProgramPairs);
                         resultViewModels.Add(model1);
                         ordinalCounter++;
                     }

@@ -106,9 +106,7 @@ namespace JPGui.CustomUC.AlgoLibrary
                     TreeView_Library.Items.Add(item);
                 }
 
-                // Files are read from the stored root path, not from the folderPath argument;
-                // every caller sets the stored root path before calling.
-                string[] plxFiles = System.IO.Directory.GetFiles(_libraryRootPath);
+                string[] plxFiles = System.IO.Directory.GetFiles(folderPath);
                 foreach (string plxFullPath in plxFiles)
                 {
                     // Only *.plx file is allowed to insert. No need to create dump folder check.
@@ -167,13 +165,13 @@ namespace JPGui.CustomUC.AlgoLibrary
                 parentItem.Items.Clear();
                 try
                 {
-                    string folderPath = ((TreeViewFileItem)parentItem.Tag).FullPath;
+                    string folderPath = ((SelectedProgramViewModel)parentItem.Tag).PlxFullPath;
                     string[] subdirectoryEntries = System.IO.Directory.GetDirectories(folderPath);
                     foreach (string subdirectory in subdirectoryEntries)
                     {
                         TreeViewItem item = new TreeViewItem();
 
-                        TreeViewFileItem header = new TreeViewFileItem { FullPath = subdirectory, IsFolder = true };
+                        SelectedProgramViewModel header = new SelectedProgramViewModel(subdirectory, subdirectory, true);
                         item.Header = header;
                         item.Tag = header;
                         item.FontWeight = FontWeights.Normal;
@@ -192,7 +190,8 @@ namespace JPGui.CustomUC.AlgoLibrary
                         if (fileExtension == ".plx")
                         {
                             TreeViewItem item = new TreeViewItem();
-                            TreeViewFileItem header = new TreeViewFileItem { FullPath = plxFullPath, IsFolder = false };
+                            SelectedProgramViewModel header = new SelectedProgramViewModel(plxFullPath, string.Empty, false);
+                            header.DatFullPath = _databaseMap.GetDatabaseFullPath(header.PlxProgramName);
                             item.Header = header;
                             item.Tag = header;
                             item.FontWeight = FontWeights.Normal;
@@ -334,10 +333,9 @@ namespace JPGui.CustomUC.AlgoLibrary
                         counter++;
                     }
 
-                    // The rows go into the conflict list, not the Algorithm list; only the
-                    // Algorithm tab header shows the count, and the other two headers go back to
-                    // their plain text.
-                    ListView_ConflictAlgorithm.ItemsSource = viewAlgos;
+                    // Only the Algorithm tab header shows the count, and the other two headers go
+                    // back to their plain text.
+                    ListView_Algorithm.ItemsSource         = viewAlgos;
                     TabItem_Algorithm.Header               = "Algorithm (" + viewAlgos.Count().ToString() + ")";
                     TabItem_Conflict.Header                = "Conflict Algorithm";
                     TabItem_ConflictIdentical.Header       = "Conflict but identical";
@@ -356,7 +354,7 @@ namespace JPGui.CustomUC.AlgoLibrary
                         counter++;
                     }
 
-                    ListView_ConflictAlgorithm.ItemsSource = viewAlgos;
+                    ListView_Algorithm.ItemsSource         = viewAlgos;
                     TabItem_Algorithm.Header               = "Algorithm (" + viewAlgos.Count().ToString() + ")";
                     TabItem_Conflict.Header                = "Conflict Algorithm";
                     TabItem_ConflictIdentical.Header       = "Conflict but identical";
@@ -375,7 +373,7 @@ namespace JPGui.CustomUC.AlgoLibrary
                         counter++;
                     }
 
-                    ListView_ConflictAlgorithm.ItemsSource = viewAlgos;
+                    ListView_Algorithm.ItemsSource         = viewAlgos;
                     TabItem_Algorithm.Header               = "Algorithm (" + viewAlgos.Count().ToString() + ")";
                     TabItem_Conflict.Header                = "Conflict Algorithm";
                     TabItem_ConflictIdentical.Header       = "Conflict but identical";
@@ -394,7 +392,7 @@ namespace JPGui.CustomUC.AlgoLibrary
                         counter++;
                     }
 
-                    ListView_ConflictAlgorithm.ItemsSource = viewAlgos;
+                    ListView_Algorithm.ItemsSource         = viewAlgos;
                     TabItem_Algorithm.Header               = "Algorithm (" + viewAlgos.Count().ToString() + ")";
                     TabItem_Conflict.Header                = "Conflict Algorithm";
                     TabItem_ConflictIdentical.Header       = "Conflict but identical";
@@ -597,10 +595,10 @@ namespace JPGui.CustomUC.AlgoLibrary
             _algoManagerMerged = new JPBusinessLayerM.Algorithm.AlgoDatabaseManager();
             foreach (TreeViewItem treeVewItem in TreeView_Library.Items)
             {
-                TreeViewFileItem data = (TreeViewFileItem)treeVewItem.Tag;
+                SelectedProgramViewModel data = (SelectedProgramViewModel)treeVewItem.Tag;
                 if (!data.IsFolder)
                 {
-                    _algoManagerMerged.LoadDatabaseWithAlternate(data.FullPath);
+                    _algoManagerMerged.LoadDatabaseWithAlternate(data.DatFullPath);
                     if (!_algoManagerMerged.IsValidDatabaseHeader())
                     {
                         invalidDb++;

@@ -1,0 +1,9 @@
+namespace JPGui.CustomUC.Imager
+{
+    /// <summary>
+    /// One row of the Component Browser list.
+    /// </summary>
+    public class ComponentBrowserVM
+    {
+    }
+}
