@@ -368,7 +368,6 @@ namespace TelviVio
                 }
 
 
-                words = line.Split(separatorList.ToArray(), StringSplitOptions.RemoveEmptyEntries);
                 // Element 0 is the row number shown under "No.". Data words start at index 1,
                 // lining up with columns 1 and up.
                 tempWords[addIndex] = lineCounter.ToString();

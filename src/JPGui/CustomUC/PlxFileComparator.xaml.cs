@@ -1010,12 +1010,12 @@ namespace JPGui.CustomUC
         }
 
         /// <summary>
-        /// Builds the output from _newComponentsList, which is only reset by LoadPlx and
-        /// BrowseNewBomFile. Each call appends the checked lists to whatever is already there, so
-        /// saving twice after one compare adds the same components again.
+        /// Builds the output from _newComponentsList, refilled from the checked lists on each
+        /// call, so saving twice after one compare writes the same components.
         /// </summary>
         private void SavePlxFile(string filePath)
         {
+            _newComponentsList.Clear();
             // The order here sets the order of components within each board: matched first, then
             // new BOM only, then those kept from the current file.
             if (CheckBox_Similar.IsChecked == true)

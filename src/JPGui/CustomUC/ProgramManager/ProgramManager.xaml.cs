@@ -3,7 +3,6 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using JPGui.CustomUC.PlxViewer;
 using JPBusinessLayerM.Plx;
 using JPBusinessLayerM.Application;
 using TelviVio;
