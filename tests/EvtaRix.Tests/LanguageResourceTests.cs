@@ -36,7 +36,7 @@ namespace EvtaRix.Tests
                 .ToList();
 
             Assert.NotEmpty(keys);
-            Assert.Empty(keys.Where(k => string.IsNullOrEmpty(resources.GetString(k))));
+            Assert.DoesNotContain(keys, k => string.IsNullOrEmpty(resources.GetString(k)));
         }
     }
 }
