@@ -52,7 +52,7 @@ namespace V510Com.Wrapper
     {
         private readonly Board _board;
         private readonly GS1 _gs1;
-        private readonly Database _database = new Database();
+        private readonly Database _database;
         private readonly Stage _stage = new Stage();
         private readonly View _view = new View();
         private readonly Fiducial _fiducial = new Fiducial();
@@ -63,6 +63,7 @@ namespace V510Com.Wrapper
             V510MachineSetting = setting;
             _board = new Board(setting);
             _gs1 = new GS1(setting);
+            _database = new Database(setting);
         }
 
         public V510MachineSetting V510MachineSetting { get; private set; }
@@ -117,7 +118,10 @@ namespace V510Com.Wrapper
 
     public class Database
     {
+        private readonly V510MachineSetting _setting;
         private string _databaseName = "";
+
+        public Database(V510MachineSetting setting) { _setting = setting; }
 
         public void MapCurrentTemplateToDatabase(string datFile) { _databaseName = datFile; }
 
@@ -125,7 +129,14 @@ namespace V510Com.Wrapper
 
         public void JogToComponent(string refDes, Common.Designator designator, bool inspect) { }
 
-        public void GetSearchBoxCoordinates(ref int x1, ref int x2, ref int y1, ref int y2) { }
+        /// <summary>The search box of the component jogged to: the middle half of the frame.</summary>
+        public void GetSearchBoxCoordinates(ref int x1, ref int x2, ref int y1, ref int y2)
+        {
+            x1 = _setting.FrameWidth / 4;
+            x2 = _setting.FrameWidth * 3 / 4;
+            y1 = _setting.FrameHeight / 4;
+            y2 = _setting.FrameHeight * 3 / 4;
+        }
     }
 
     public class Stage
