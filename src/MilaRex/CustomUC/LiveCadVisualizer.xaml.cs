@@ -422,8 +422,9 @@ namespace JPGui.CustomUC
         }
 
         /// <summary>
-        /// save the image-to-CAD affine matrix beside the .plx, as &lt;program&gt;.matrix: two lines
-        /// "R1C1 R1C2 R1C3" and "R2C1 R2C2 R2C3" (invariant culture)
+        /// save the CAD-to-image affine matrix (_DrawOrigin places the CAD origin by it) beside the
+        /// .plx, as &lt;program&gt;.matrix: two lines "R1C1 R1C2 R1C3" and "R2C1 R2C2 R2C3"
+        /// (invariant culture)
         /// </summary>
         public void SaveMatrix()
         {

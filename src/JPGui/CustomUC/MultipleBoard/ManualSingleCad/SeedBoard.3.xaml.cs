@@ -680,6 +680,15 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
                 }
                 _plxFile.Panel.Boards.Add(board);
             }
+            // LoadPlx draws every component into new caches, where a refdes text drawn before
+            // is not found (message1 for each): the texts are built afresh.
+            foreach (PlxBoardViewModel board in _plxFile.Panel.Boards)
+            {
+                foreach (PlxComponentViewModel component in board.Components)
+                {
+                    component.DisplayRefdes = null;
+                }
+            }
             LoadPlx(_plxFile);
         }
     }

@@ -177,6 +177,10 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
         /// </summary>
         public void LoadPlx(PlxFileParser plxFile)
         {
+            // A selection made before (on this page's earlier copy) holds boards no longer drawn.
+            _selectedDisplayBoards.Clear();
+            _selectedBoards.Clear();
+            _selectedDisplayComponents.Clear();
             _plxFile = plxFile;
             _algoDbManager.LoadDatabase(_plxFile.ProgramName);
             _algoDbManager.MapAlgorithm(ref _plxFile);

@@ -59,7 +59,7 @@ namespace JPGui.CustomUC.MultipleBoard.SingleCad
 
         /// <summary>
         /// Prefills the pitch with the first board's size, so boards are laid edge to edge; 0.001
-        /// turns library units into the microns shown, e.g. a width of 50000 gives 50.
+        /// turns the model's microns into the millimetres shown, e.g. a width of 50000 gives 50.
         /// </summary>
         public void OnWizardLoaded()
         {
@@ -112,9 +112,9 @@ namespace JPGui.CustomUC.MultipleBoard.SingleCad
             int x = 0;
             int y = 0;
 
-            // Pitch is entered in microns and scaled by 1000; the cast truncates, so 12.3456 um
-            // becomes 12345.
-            x = (int)(xPitch * 1000);  // Convert from micron to library unit
+            // Pitch is entered in millimetres and scaled by 1000; the cast truncates, so 12.3456 mm
+            // becomes 12345 microns.
+            x = (int)(xPitch * 1000);  // Convert from millimetre to library unit (micron)
             if (RadioButton_ToLeft.IsChecked == true)
             {
                 // To Left or To Bottom flips the sign so copies run toward negative coordinates
@@ -122,7 +122,7 @@ namespace JPGui.CustomUC.MultipleBoard.SingleCad
                 x = -x;
             }
 
-            y = (int)(yPitch * 1000); // Convert from micron to library unit
+            y = (int)(yPitch * 1000); // Convert from millimetre to library unit (micron)
             if (RadioButton_ToBottom.IsChecked == true)
             {
                 y = -y;
