@@ -560,12 +560,12 @@ namespace JPGui.CustomUC
             fiducial1.X = 0;
             fiducial1.Y = 0;
             EvtaRix.DataLayer.Fiducial fiducial2 = fiducial1;
-            JPBusinessLayerM.Plx.PlxFiducialViewModel plxFiducialViewModel = new JPBusinessLayerM.Plx.PlxFiducialViewModel(new JPBusinessLayerM.Plx.PlxFiducial { BoardId = new int?(0), Fiducial = fiducial2 });
+            JPBusinessLayerM.Plx.PlxFiducialViewModel plxFiducialViewModel = new JPBusinessLayerM.Plx.PlxFiducialViewModel(new JPBusinessLayerM.Plx.PlxFiducial { BoardId = new int?(1), Fiducial = fiducial2 });
             plxFiducialViewModel.NumberId = count
                                 + 1;
             plxFiducialViewModel.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(_LocalFiducialPropertyChangeEvent);
-            // New local marks always go to the first board. Changing BoardId afterwards moves them
-            // to another board.
+            // New local marks always go to the first board (BoardId 1: Delete finds the board by
+            // BoardIndex). Changing BoardId afterwards moves them to another board.
             _plxFile.Panel.Boards[0].Fiducials.Add(plxFiducialViewModel);
             // The mark is also added to _allLocalFiducials alongside the board's own list.
             _allLocalFiducials.Add(plxFiducialViewModel);

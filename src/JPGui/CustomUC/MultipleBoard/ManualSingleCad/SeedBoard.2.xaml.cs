@@ -340,12 +340,12 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
         //Add new local fiducial from grid control, and draw in graphic
         private void OnButtonClick_AddNewLocalFiducial(object sender, RoutedEventArgs e)
         {
-            // A new local fiducial always goes onto board 0 with BoardId 0. Boards must already
-            // hold at least one board here.
+            // A new local fiducial always goes onto the first board, BoardId 1 (Delete finds its
+            // board by BoardIndex). Boards must already hold at least one board here.
             int fId = DataGrid_PlxLocalFiducial.Items.Count;
             Fiducial plxFc = new Fiducial();
             plxFc.X = 0; plxFc.Y = 0;
-            PlxFiducial plxF = new PlxFiducial() { BoardId = 0, Fiducial = plxFc };
+            PlxFiducial plxF = new PlxFiducial() { BoardId = 1, Fiducial = plxFc };
             PlxFiducialViewModel fVm = new PlxFiducialViewModel(plxF);
             fVm.NumberId = fId + 1;
             fVm.PropertyChanged += new PropertyChangedEventHandler(_LocalFiducialPropertyChangeEvent);

@@ -665,8 +665,11 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
 
             int numberId = _allComponents.Count;
             int fiducialNumberId = _allLocalFiducials.Count;
-            foreach (PlxBoardViewModel board in addPlxFile.PlxFile.Panel.Boards)
+            foreach (PlxBoardViewModel addedBoard in addPlxFile.PlxFile.Panel.Boards)
             {
+                // A copy: the picker's CAD view still handles the added board's fiducials and
+                // would move each one to another board when its BoardId is set below.
+                PlxBoardViewModel board = addedBoard.Clone();
                 int boardId = _plxFile.Panel.Boards.Count + 1;
                 foreach (PlxComponentViewModel component in board.Components)
                 {
@@ -680,8 +683,8 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
                 }
                 _plxFile.Panel.Boards.Add(board);
             }
-            // LoadPlx draws every component into new caches, where a refdes text drawn before
-            // is not found (message1 for each): the texts are built afresh.
+            // LoadPlx draws every component into new caches, where a refdes text this page drew
+            // before is not found (message1 for each): the texts are built afresh.
             foreach (PlxBoardViewModel board in _plxFile.Panel.Boards)
             {
                 foreach (PlxComponentViewModel component in board.Components)
