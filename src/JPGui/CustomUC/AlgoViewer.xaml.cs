@@ -26,6 +26,7 @@ namespace JPGui.CustomUC
             _algoVisualizer.Content = null;
             _algoVisualizer.Close();
             Content = view;
+            DataContext = algoViewModel;
         }
     }
 }
