@@ -21,7 +21,7 @@ namespace JPGui.CommonUC
     {
         /// <summary>
         /// Expects at least one configured library path, because index 0 throws on an empty list.
-        /// No combo item is selected here, so no library loads until the user picks a folder.
+        /// The combo's SelectedItem binding selects the first path, which loads that library.
         /// </summary>
         public LibraryBrowser()
         {
