@@ -171,6 +171,7 @@ namespace JPGui.CustomUC
                         _allDisplayGlobalFiducials.Add(fid.DisplayFiducial);
                     }
                 }
+                _DrawBoardNo();
                 _DrawRuller();
                 _DrawArrow();
                 _DrawArrowText();

@@ -633,7 +633,9 @@ namespace JPGui.CustomUC
                     }
                 }
             }
-
+            // The grids show the new board order and board numbers.
+            DataGrid_PlxComponents.Items.Refresh();
+            DataGrid_PlxLocalFiducial.Items.Refresh();
 
             // Overlays are drawn after all components are rebuilt, because they depend on the new
             // layout.

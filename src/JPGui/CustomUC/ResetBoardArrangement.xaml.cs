@@ -905,6 +905,12 @@ namespace JPGui.CustomUC
                 }
                 row++;
             }
+            // As with the patterns, each board's components and fiducials take its new number.
+            for (int boardIndex = 0; boardIndex < _plxFile.Panel.Boards.Count; boardIndex++)
+            {
+                _plxFile.Panel.Boards[boardIndex].Components.ForEach(c => c.BoardId = boardIndex + 1);
+                _plxFile.Panel.Boards[boardIndex].Fiducials.ForEach(f => f.BoardId = boardIndex + 1);
+            }
         }
         #endregion
         #endregion

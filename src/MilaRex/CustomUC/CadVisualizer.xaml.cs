@@ -184,6 +184,9 @@ namespace JPGui.CustomUC
                             }
                         }
 
+                        // Fiducials and board numbers are drawn from the new positions too.
+                        _DrawFiducials();
+                        _DrawBoardNo();
                         _DrawRuller();
                         _DrawArrow();
                         _DrawArrowText();
@@ -354,13 +357,14 @@ namespace JPGui.CustomUC
                 Y = 0,
             };
 
-            PlxFiducialViewModel newFd = new PlxFiducialViewModel(new PlxFiducial { BoardId = 0, Fiducial = fd })
+            PlxFiducialViewModel newFd = new PlxFiducialViewModel(new PlxFiducial { BoardId = 1, Fiducial = fd })
                                              {
                                                  NumberId = count + 1
                                              };
             newFd.PropertyChanged += _LocalFiducialPropertyChangeEvent;
-            // New local fiducials always start on board 0 and need at least one board to exist. A
-            // BoardId edit later moves them through _LocalFiducialPropertyChangeEvent.
+            // New local fiducials always start on the first board (BoardId 1) and need at least
+            // one board to exist. A BoardId edit later moves them through
+            // _LocalFiducialPropertyChangeEvent.
             _plxFile.Panel.Boards[0].Fiducials.Add(newFd);
             _allLocalFiducials.Add(newFd);
 
@@ -595,6 +599,9 @@ namespace JPGui.CustomUC
                 }
             }
 
+            // Fiducials and board numbers are drawn from the new positions too.
+            _DrawFiducials();
+            _DrawBoardNo();
             _DrawRuller();
             _DrawArrow();
             _DrawArrowText();
@@ -717,6 +724,9 @@ namespace JPGui.CustomUC
                 }
             }
 
+            // Fiducials and board numbers are drawn from the new positions too.
+            _DrawFiducials();
+            _DrawBoardNo();
             _DrawRuller();
             _DrawArrow();
             _DrawArrowText();
