@@ -165,12 +165,12 @@ namespace JPGui.CustomUC.AlgoLibrary
                             // The 32-bit registry view is forced so a 64-bit process reads and
                             // writes the same key as 32-bit tools on the machine.
                             RegistryKey hklm = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
-                            RegistryKey software = hklm.OpenSubKey(@"SOFTWARE\MV Technology\GS-1\GUISettings\", true); // xp
+                            RegistryKey software = hklm.OpenSubKey(@"SOFTWARE\BelbeTo\GS-1\GUISettings\", true); // xp
                             if (software == null)
                             {
                                 // CreateSubKey returns the key opened writable, so SetValue below
                                 // works whether the key existed or not.
-                                software = hklm.CreateSubKey(@"SOFTWARE\MV Technology\GS-1\GUISettings\");
+                                software = hklm.CreateSubKey(@"SOFTWARE\BelbeTo\GS-1\GUISettings\");
                             }
                             software.SetValue("IOLPBoardName", boardTemplateWithExt, RegistryValueKind.String);
                             // The string "1" is stored as a DWORD, which the registry API converts
