@@ -233,15 +233,15 @@ namespace JPBusinessLayerM.Plx
         }
 
         /// <summary>
-        /// Finds each component's images in the two folders: the files named after its reference
-        /// designator (any extension).
+        /// Finds each component's images in the two folders: the files whose name is its reference
+        /// designator or ends in "_" and it (any extension), as the algorithm visualizers read them.
         /// </summary>
         public void LoadComponentImage(string repFolder, string imageFolder)
         {
             ILookup<string, string> images = new[] { repFolder, imageFolder }
                 .Where(Directory.Exists)
                 .SelectMany(Directory.GetFiles)
-                .ToLookup(Path.GetFileNameWithoutExtension, StringComparer.OrdinalIgnoreCase);
+                .ToLookup(f => Path.GetFileNameWithoutExtension(f).Substring(Path.GetFileNameWithoutExtension(f).LastIndexOf('_') + 1), StringComparer.OrdinalIgnoreCase);
 
             foreach (PlxComponentViewModel component in Panel.Boards.SelectMany(b => b.Components))
             {
