@@ -16,9 +16,10 @@ namespace JPBusinessLayerM.Plx
     /// Component and local Fiducial elements; these are the XmlSerializer form of
     /// EvtaRix.DataLayer.Component and Fiducial, with a NumberId attribute added. The board of a
     /// component or fiducial is the Board element holding it: on load its BoardId is that board's
-    /// 1-based position (0 for a global fiducial). The .eplx file beside it holds each component's extended properties: an EPlx root with one
-    /// Component element per component (attributes Board, the 1-based board position, and
-    /// ReferenceDesignator) around the XmlSerializer form of ExtendProperties.
+    /// 1-based position (0 for a global fiducial). The .eplx file beside it holds each component's
+    /// extended properties: an EPlx root with one Component element per component (attributes
+    /// Board, the 1-based board position, and ReferenceDesignator) around the XmlSerializer form
+    /// of ExtendProperties.
     /// Units are microns, Y up.
     /// </summary>
     public class PlxFileParser
@@ -241,7 +242,7 @@ namespace JPBusinessLayerM.Plx
             ILookup<string, string> images = new[] { repFolder, imageFolder }
                 .Where(Directory.Exists)
                 .SelectMany(Directory.GetFiles)
-                .ToLookup(f => Path.GetFileNameWithoutExtension(f).Substring(Path.GetFileNameWithoutExtension(f).LastIndexOf('_') + 1), StringComparer.OrdinalIgnoreCase);
+                .ToLookup(f => _RefDesOf(Path.GetFileNameWithoutExtension(f)), StringComparer.OrdinalIgnoreCase);
 
             foreach (PlxComponentViewModel component in Panel.Boards.SelectMany(b => b.Components))
             {
@@ -306,6 +307,15 @@ namespace JPBusinessLayerM.Plx
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// The reference designator an image file name gives: the part after its last "_", or the
+        /// whole name.
+        /// </summary>
+        private static string _RefDesOf(string name)
+        {
+            return name.Substring(name.LastIndexOf('_') + 1);
         }
 
         /// <summary>
