@@ -148,7 +148,7 @@ namespace V510Com.Wrapper
         public enum MoveOption { MO_MATN }
 
         /// <summary>Microns moved by one small jog.</summary>
-        public const int SmallStep = 1000;
+        private const int SmallStep = 1000;
 
         /// <summary>The stage position in microns.</summary>
         public int X { get; private set; }

@@ -13,9 +13,9 @@ namespace JPBusinessLayerM.Application
     {
         #region Private Members
 
-        public const string DefaultConfigFolder = @"C:\drarotix\evtarix\config";
-        public const string ConfigFileName = "config.xml";
-        public const string LibraryConfigFileName = "libraryConfig.xml";
+        private const string DefaultConfigFolder = @"C:\drarotix\evtarix\config";
+        private const string ConfigFileName = "config.xml";
+        private const string LibraryConfigFileName = "libraryConfig.xml";
 
         private static ConfigReader _instance;
 
