@@ -20,14 +20,14 @@ namespace JPBusinessLayerM.Algorithm
 
         private ResourceManager _resourceManager;
         private bool _isValidHeader;
-        private Dictionary<Algorithm, string> _programNames = new Dictionary<Algorithm, string>();
-        private Dictionary<string, string> _ocvImagePaths = new Dictionary<string, string>();
+        private readonly Dictionary<Algorithm, string> _programNames = new Dictionary<Algorithm, string>();
+        private readonly Dictionary<string, string> _ocvImagePaths = new Dictionary<string, string>();
 
         /// <summary>
         /// Device names of the OCV and alternate algorithms, which are kept out of the part number
         /// look-ups and are written inside their parent's library folder.
         /// </summary>
-        private HashSet<string> _subNames = new HashSet<string>();
+        private readonly HashSet<string> _subNames = new HashSet<string>();
 
         #endregion
 
@@ -258,7 +258,7 @@ namespace JPBusinessLayerM.Algorithm
         /// </summary>
         public bool WriteToJetAlgoLibrary(string jetAlgoLibPath)
         {
-            return _TryWrite(MainAlgorithms.ToList(), algo => algo.SerializeIntoLibraryFolder(jetAlgoLibPath, _Alternates(AlgoMapTable, algo)));
+            return _WriteToLibrary(jetAlgoLibPath, MainAlgorithms);
         }
 
         /// <summary>
@@ -266,8 +266,7 @@ namespace JPBusinessLayerM.Algorithm
         /// </summary>
         public bool WriteAlgoWithPartnumToJetAlgoLibrary(string jetAlgoLibPath)
         {
-            return _TryWrite(AlgoMapTable.AlgoWithPartnum.Values.Where(a => a.IsSelected),
-                algo => algo.SerializeIntoLibraryFolder(jetAlgoLibPath, _Alternates(AlgoMapTable, algo)));
+            return _WriteToLibrary(jetAlgoLibPath, AlgoMapTable.AlgoWithPartnum.Values.Where(a => a.IsSelected));
         }
 
         /// <summary>
@@ -275,8 +274,7 @@ namespace JPBusinessLayerM.Algorithm
         /// </summary>
         public bool WriteAlgoWithoutPartnumToJetAlgoLibrary(string jetAlgoLibPath)
         {
-            return _TryWrite(AlgoMapTable.AlgoWithoutPartnum.Values.Where(a => a.IsSelected),
-                algo => algo.SerializeIntoLibraryFolder(jetAlgoLibPath, _Alternates(AlgoMapTable, algo)));
+            return _WriteToLibrary(jetAlgoLibPath, AlgoMapTable.AlgoWithoutPartnum.Values.Where(a => a.IsSelected));
         }
 
         /// <summary>
@@ -448,7 +446,7 @@ namespace JPBusinessLayerM.Algorithm
             }
             if (algo.AlternateAlgorithms.Count > 0 && !AlgoMapTable.AlternateAlgoMap.ContainsKey(algo.DeviceName))
             {
-                List<AlternateAlgo> alternates = algo.AlternateAlgorithms.Values.Select(a => a.AltFile).ToList();
+                List<AlternateAlgo> alternates = _Alternates(algo);
                 AlgoMapTable.AlternateAlgoMap.Add(algo.DeviceName, alternates);
                 AlgoMapTable.AlternateAlgoList.AddRange(alternates);
             }
@@ -582,12 +580,12 @@ namespace JPBusinessLayerM.Algorithm
         private static IEnumerable<Algorithm> _LibraryAlgorithms(ConflictAlgorithm conflict)
         {
             return conflict.AlgoProgramPairs.Where(p => p.FullDatFilePath == Library.AlgoLibraryManager.GoldenLibraryName)
-                .Select(p => p.Algo).ToList();
+                .Select(p => p.Algo);
         }
 
         private static IEnumerable<KeyValuePair<string, ConflictAlgorithm>> _Selected(Dictionary<string, ConflictAlgorithm> conflicts)
         {
-            return conflicts.Where(p => p.Value.IsSelected).ToList();
+            return conflicts.Where(p => p.Value.IsSelected);
         }
 
         /// <summary>
@@ -648,6 +646,14 @@ namespace JPBusinessLayerM.Algorithm
         }
 
         /// <summary>
+        /// Writes each algorithm, with its alternates in this database, into the library folder.
+        /// </summary>
+        private bool _WriteToLibrary(string jetAlgoLibPath, IEnumerable<Algorithm> algorithms)
+        {
+            return _TryWrite(algorithms, algo => algo.SerializeIntoLibraryFolder(jetAlgoLibPath, _Alternates(AlgoMapTable, algo)));
+        }
+
+        /// <summary>
         /// Writes each item; true when at least one was written and none failed.
         /// </summary>
         private static bool _TryWrite<T>(IEnumerable<T> items, Action<T> write)
@@ -670,14 +676,7 @@ namespace JPBusinessLayerM.Algorithm
 
         private string _Message(string key, string text)
         {
-            try
-            {
-                return (_resourceManager != null ? _resourceManager.GetString(key) : null) ?? text;
-            }
-            catch (MissingManifestResourceException)
-            {
-                return text;
-            }
+            return _resourceManager?.GetString(key) ?? text;
         }
 
         /// <summary>
