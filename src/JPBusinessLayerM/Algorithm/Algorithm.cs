@@ -16,9 +16,6 @@ namespace JPBusinessLayerM.Algorithm
 
         private static readonly XmlSerializer _serializer = new XmlSerializer(typeof(Algorithm));
 
-        private Dictionary<string, OcvAlgorithm> _ocvAlgorithms = new Dictionary<string, OcvAlgorithm>();
-        private Dictionary<string, AltAlgorithm> _alternateAlgorithms = new Dictionary<string, AltAlgorithm>();
-
         #endregion
 
         #region Constructor
@@ -32,6 +29,8 @@ namespace JPBusinessLayerM.Algorithm
             OtherXmlList = new List<AlgoXmlPair>();
             AlgorithmImage = new AlgorithmImage();
             OcvNames = new List<string>();
+            OcvAlgorithms = new Dictionary<string, OcvAlgorithm>();
+            AlternateAlgorithms = new Dictionary<string, AltAlgorithm>();
             IsSelected = true;
         }
 
@@ -84,19 +83,13 @@ namespace JPBusinessLayerM.Algorithm
         /// The OCV checks by device name.
         /// </summary>
         [XmlIgnore]
-        public Dictionary<string, OcvAlgorithm> OcvAlgorithms
-        {
-            get { return _ocvAlgorithms; }
-        }
+        public Dictionary<string, OcvAlgorithm> OcvAlgorithms { get; private set; }
 
         /// <summary>
         /// The alternates by device name.
         /// </summary>
         [XmlIgnore]
-        public Dictionary<string, AltAlgorithm> AlternateAlgorithms
-        {
-            get { return _alternateAlgorithms; }
-        }
+        public Dictionary<string, AltAlgorithm> AlternateAlgorithms { get; private set; }
 
         /// <summary>
         /// Width of the search window (Legacy.Search[0]), in microns.
@@ -115,7 +108,6 @@ namespace JPBusinessLayerM.Algorithm
         public int SearchHeight
         {
             get { return Legacy.Search[1]; }
-            set { Legacy.Search[1] = value; }
         }
 
         #endregion
@@ -147,8 +139,8 @@ namespace JPBusinessLayerM.Algorithm
             }
             clone.IsSelected = IsSelected;
             clone.OcvOptionFlag = OcvOptionFlag;
-            clone._ocvAlgorithms = new Dictionary<string, OcvAlgorithm>(_ocvAlgorithms);
-            clone._alternateAlgorithms = new Dictionary<string, AltAlgorithm>(_alternateAlgorithms);
+            clone.OcvAlgorithms = new Dictionary<string, OcvAlgorithm>(OcvAlgorithms);
+            clone.AlternateAlgorithms = new Dictionary<string, AltAlgorithm>(AlternateAlgorithms);
             return clone;
         }
 
@@ -180,7 +172,7 @@ namespace JPBusinessLayerM.Algorithm
             foreach (AlternateAlgo alternate in alternates)
             {
                 AltAlgorithm altAlgo;
-                if (_alternateAlgorithms.TryGetValue(alternate.AlternateDeviceName, out altAlgo))
+                if (AlternateAlgorithms.TryGetValue(alternate.AlternateDeviceName, out altAlgo))
                 {
                     altAlgo.Algo._CollectWithOcv(algorithms, ocvImages);
                     records.Add(new AlternateAlgo { DeviceName = DeviceName, AlternateDeviceName = alternate.AlternateDeviceName });
@@ -198,7 +190,7 @@ namespace JPBusinessLayerM.Algorithm
         private void _CollectWithOcv(List<Algorithm> algorithms, Dictionary<string, string> ocvImages)
         {
             algorithms.Add(this);
-            foreach (OcvAlgorithm ocv in _ocvAlgorithms.Values)
+            foreach (OcvAlgorithm ocv in OcvAlgorithms.Values)
             {
                 if (!algorithms.Any(a => a.DeviceName == ocv.OcvModelName))
                 {
