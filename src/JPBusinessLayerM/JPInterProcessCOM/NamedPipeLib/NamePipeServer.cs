@@ -18,7 +18,6 @@ namespace JPInterProcessCOM.NamedPipeLib
         private const string PipeName = "EvtaRixPipe";
 
         private readonly ProtocolManager _protocolManager;
-        private Thread _listenThread;
 
         #endregion
 
@@ -35,9 +34,9 @@ namespace JPInterProcessCOM.NamedPipeLib
 
         public void StartListening()
         {
-            _listenThread = new Thread(_Listen);
-            _listenThread.IsBackground = true;
-            _listenThread.Start();
+            Thread listenThread = new Thread(_Listen);
+            listenThread.IsBackground = true;
+            listenThread.Start();
         }
 
         #endregion
