@@ -29,6 +29,9 @@ namespace JPBusinessLayerM.Algorithm
         /// </summary>
         public int TotalDeviceConflict { get; private set; }
 
+        /// <summary>
+        /// Number of part number clashes found.
+        /// </summary>
         public int TotalPartNumConflict { get; private set; }
 
         /// <summary>

@@ -618,7 +618,8 @@ namespace JPBusinessLayerM.Algorithm
 
             Algorithm alternate = algo.Clone();
             alternate.RenameDeviceName(name);
-            target.AlternateAlgorithms[name] = new AltAlgorithm(alternate, new AlternateAlgo { DeviceName = target.DeviceName, AlternateDeviceName = name });
+            target.AlternateAlgorithms[name] = new AltAlgorithm(alternate,
+                new AlternateAlgo { DeviceName = target.DeviceName, AlternateDeviceName = name });
             target.SerializeIntoLibraryFolder(jetAlgoLibPath, _Alternates(target));
         }
 

@@ -73,7 +73,8 @@ namespace JPBusinessLayerM.Imaging
                 // 96 dpi, so the image reads back one unit per pixel (a new bitmap takes the
                 // screen's dpi, which LiveCadVisualizer would take for a scale).
                 bitmap.SetResolution(96, 96);
-                BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, outWidth, outHeight), ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+                BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, outWidth, outHeight), ImageLockMode.WriteOnly,
+                    System.Drawing.Imaging.PixelFormat.Format24bppRgb);
                 byte[] row = new byte[outWidth * 3];
                 for (int y = 0; y < outHeight; y++)
                 {
