@@ -172,14 +172,13 @@ namespace V510Com.Wrapper
         }
     }
 
+    /// <summary>The stand-in has one view.</summary>
     public class View
     {
-        private int _current;
-
         public int GetViewCount() { return 1; }
-        public int GotoPreviousView() { return _current = 0; }
-        public int GotoNextView() { return _current = 0; }
-        public void GotoView(int view) { _current = view; }
+        public int GotoPreviousView() { return 0; }
+        public int GotoNextView() { return 0; }
+        public void GotoView(int view) { }
     }
 
     public class Fiducial
