@@ -19,8 +19,7 @@ namespace JPBusinessLayerM.Plx
     /// 1-based position (0 for a global fiducial). The .eplx file beside it holds each component's
     /// extended properties: an EPlx root with one Component element per component (attributes
     /// Board, the 1-based board position, and ReferenceDesignator) around the XmlSerializer form
-    /// of ExtendProperties.
-    /// Units are microns, Y up.
+    /// of ExtendProperties. Units are microns, Y up.
     /// </summary>
     public class PlxFileParser
     {
