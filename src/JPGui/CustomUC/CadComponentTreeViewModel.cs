@@ -55,7 +55,33 @@ namespace JPGui.CustomUC
 
         #endregion
 
+        #region Public Methods
+
+        /// <summary>
+        /// Selects the nodes of these components and expands their categories, so the tree
+        /// follows a selection made on the drawing or in the grid.
+        /// </summary>
+        public void Select(List<PlxComponentViewModel> components)
+        {
+            foreach (PlxComponentViewModel component in components)
+            {
+                CadComponentRefDesViewModel refDes;
+                if (_refDesOf.TryGetValue(component, out refDes))
+                {
+                    _Select(refDes);
+                }
+            }
+        }
+
+        #endregion
+
         #region Private Methods
+
+        private void _Select(CadComponentRefDesViewModel refDes)
+        {
+            _categoryOf[refDes].IsExpanded = true;
+            refDes.IsSelected = true;
+        }
 
         private void _PerformSearch()
         {
@@ -78,9 +104,7 @@ namespace JPGui.CustomUC
                 return;
             }
             _matchIndex = (_matchIndex + 1) % _matches.Count;
-            CadComponentRefDesViewModel found = _matches[_matchIndex];
-            _categoryOf[found].IsExpanded = true;
-            found.IsSelected = true;
+            _Select(_matches[_matchIndex]);
         }
 
         #endregion

@@ -497,24 +497,12 @@ namespace JPGui.CustomUC
         }
 
         /// <summary>
-        /// Selects the tree items of the given components and expands their categories. Each
-        /// item raises TreeViewItem.Selected once its container exists, and
+        /// Each selected item raises TreeViewItem.Selected once its container exists, and
         /// TreeViewSelectedItemChanged highlights it.
         /// </summary>
         private void SetTreeViewSelectedItem(List<PlxComponentViewModel> components)
         {
-            HashSet<PlxComponentViewModel> selected = new HashSet<PlxComponentViewModel>(components);
-            foreach (CadComponentCategories category in viewModel.Categories)
-            {
-                foreach (CadComponentRefDesViewModel refDes in category.RefDes)
-                {
-                    if (selected.Contains(refDes.Component))
-                    {
-                        category.IsExpanded = true;
-                        refDes.IsSelected = true;
-                    }
-                }
-            }
+            viewModel.Select(components);
         }
 
         private void CadTreeView_MouseEnter(object sender, MouseEventArgs e)

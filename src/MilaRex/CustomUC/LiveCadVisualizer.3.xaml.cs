@@ -431,24 +431,11 @@ namespace JPGui.CustomUC
         }
 
         /// <summary>
-        /// Selects the tree nodes of these components and opens their part number categories, so
-        /// the tree follows a selection made on the drawing or in the grid; each node selected
-        /// raises TreeViewSelectedItemChanged, which highlights it.
+        /// Each node selected raises TreeViewSelectedItemChanged, which highlights it.
         /// </summary>
         private void SetTreeViewSelectedItem(List<PlxComponentViewModel> components)
         {
-            HashSet<PlxComponentViewModel> selected = new HashSet<PlxComponentViewModel>(components);
-            foreach (CadComponentCategories category in viewModel.Categories)
-            {
-                foreach (CadComponentRefDesViewModel refDes in category.RefDes)
-                {
-                    if (selected.Contains(refDes.Component))
-                    {
-                        category.IsExpanded = true;
-                        refDes.IsSelected = true;
-                    }
-                }
-            }
+            viewModel.Select(components);
         }
 
         /// <summary>
