@@ -40,8 +40,6 @@ namespace JPGui.CustomUC
         private string message14;
         private string message15;
         private string message16;
-        #region public static member
-        #endregion
         //Open Source colecction
         Dictionary<TreeViewItem, string> tvSelectedItems = new Dictionary<TreeViewItem, string>();
 
