@@ -463,12 +463,15 @@ namespace JPGui.CustomUC
             try
             {
                 string[] lines = System.IO.File.ReadAllLines(file);
-                double[] r1 = lines[0].Split(' ').Select(v => double.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
-                double[] r2 = lines[1].Split(' ').Select(v => double.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.InvariantCulture;
+                double[] r1 = lines[0].Split(' ').Select(v => double.Parse(v, culture)).ToArray();
+                double[] r2 = lines[1].Split(' ').Select(v => double.Parse(v, culture)).ToArray();
 
                 // the matrix is the one that takes (0,0), (1,0) and (0,1) where it took them
                 JPBusinessLayer.Imaging.AffineMatrix matrix = new JPBusinessLayer.Imaging.AffineMatrix();
-                matrix.CalculateAffineMatrix(new Point(r1[2], r2[2]), new Point(r1[0] + r1[2], r2[0] + r2[2]), new Point(r1[1] + r1[2], r2[1] + r2[2]),
+                matrix.CalculateAffineMatrix(new Point(r1[2], r2[2]),
+                                             new Point(r1[0] + r1[2], r2[0] + r2[2]),
+                                             new Point(r1[1] + r1[2], r2[1] + r2[2]),
                                              new Point(0, 0), new Point(1, 0), new Point(0, 1));
                 _affineMatrix = matrix;
                 _DrawOrigin();
