@@ -808,21 +808,15 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
 
         private void OnMouseWheel_displayRectangle(object sender, MouseWheelEventArgs e)
         {
-            Point mousePos = e.GetPosition(displayRectangle);
-            _ConvertToMapCoordinate(ref mousePos);
+            // Zooms about the point under the mouse.
             if (e.Delta > 0)
             {
-                displayRectangle.Cursor = new Cursor(new MemoryStream(JPGui.Properties.Resources.Mouse_ZoomIn));
-                _coorSys.ZoomIn(mousePos.X, mousePos.Y);
+                _ZoomInGraphic();
             }
             else
             {
-                displayRectangle.Cursor = new Cursor(new MemoryStream(JPGui.Properties.Resources.Mouse_ZoomOut));
-                _coorSys.ZoomOut(mousePos.X, mousePos.Y);
+                _ZoomOutGraphic();
             }
-            _InvalidateDisplayImages();
-            _InvalidatePenThickness();
-            _ReloadRefDesTextDisplay();
         }
 
         private void OnMouseRightButtonDown_displayRectangle(object sender, MouseButtonEventArgs e)
