@@ -76,6 +76,9 @@ namespace JPGui.CustomUC.Information
             Rectangle_Target.Visibility = Visibility.Collapsed;
         }
 
+        /// <summary>
+        /// Takes the home offset (gantry minus CAD position), so later picks move the stage.
+        /// </summary>
         public void UpdateHomePosition(int offsetX, int offsetY)
         {
             _homePosition = new CartesianPoint(offsetX, offsetY);
