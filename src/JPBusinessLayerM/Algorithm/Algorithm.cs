@@ -98,7 +98,6 @@ namespace JPBusinessLayerM.Algorithm
         public int SearchWidth
         {
             get { return Legacy.Search[0]; }
-            set { Legacy.Search[0] = value; }
         }
 
         /// <summary>

@@ -14,7 +14,8 @@ namespace EvtaRix.Tests.Algorithm
     {
         public static JPBusinessLayerM.Algorithm.Algorithm Algo(string deviceName, int searchWidth, params string[] partNums)
         {
-            var algo = new JPBusinessLayerM.Algorithm.Algorithm { DeviceName = deviceName, SearchWidth = searchWidth };
+            var algo = new JPBusinessLayerM.Algorithm.Algorithm { DeviceName = deviceName };
+            algo.Legacy.Search[0] = searchWidth;
             algo.UserPartNum.AddRange(partNums);
             return algo;
         }
