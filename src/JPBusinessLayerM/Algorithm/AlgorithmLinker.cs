@@ -51,14 +51,19 @@ namespace JPBusinessLayerM.Algorithm
 
         #region Public Methods
 
-        public void Link(PlxFileParser plxFile, AlgoLibraryManager goldenLibrary, AlgoDatabaseManager programDatabase)
+        /// <summary>
+        /// Part numbers in <paramref name="ignoredPartNumbers"/> (a program's ignored sync part
+        /// numbers) are not looked up in the golden library: they keep the program database's.
+        /// </summary>
+        public void Link(PlxFileParser plxFile, AlgoLibraryManager goldenLibrary, AlgoDatabaseManager programDatabase, ICollection<string> ignoredPartNumbers = null)
         {
             AlgoMapTable library = goldenLibrary.LibraryMapTable;
             foreach (KeyValuePair<string, List<PlxComponentViewModel>> pair in plxFile.PartNumComponentMap)
             {
                 Algorithm algo;
                 string shape = pair.Value[0].Shape ?? "";
-                if (library.AlgoPartNumMap.TryGetValue(pair.Key, out algo))
+                bool ignored = ignoredPartNumbers != null && ignoredPartNumbers.Contains(pair.Key);
+                if (!ignored && library.AlgoPartNumMap.TryGetValue(pair.Key, out algo))
                 {
                     _Add(LinkedPartNum, pair.Key, algo, pair.Value);
                 }
@@ -66,7 +71,7 @@ namespace JPBusinessLayerM.Algorithm
                 {
                     _Add(LinkedPartNumFromDat, pair.Key, algo, pair.Value);
                 }
-                else if (library.AlgoDeviceMap.TryGetValue(shape, out algo))
+                else if (!ignored && library.AlgoDeviceMap.TryGetValue(shape, out algo))
                 {
                     _Add(LinkedShapeCode, shape, algo, pair.Value);
                 }

@@ -40,5 +40,22 @@ namespace EvtaRix.Tests.Algorithm
             Assert.Empty(map.AlgoDeviceMap["default"].UserPartNum);
             Assert.Equal(new[] { "ocv1" }, map.OcvAlgos.Keys);
         }
+
+        [Fact]
+        public void IgnoredPartNumberKeepsTheProgramDatabasesAlgorithm()
+        {
+            string folder = TestFolder.Create();
+            Database(Algo("r0603", 900, "P1"), Algo("c0805", 800, "P2")).WriteToJetAlgoLibrary(folder);
+            AlgoLibraryManager golden = new AlgoLibraryManager();
+            golden.LoadLibrary(folder);
+            var plx = PlxOf(new[] { "R1", "", "P1", "0603" }, new[] { "C1", "", "P2", "0805" });
+
+            AlgorithmLinker linker = new AlgorithmLinker();
+            linker.Link(plx, golden, Database(Algo("r0603", 300, "P1"), Algo("c0805", 200, "P2")), new[] { "P1" });
+
+            AlgoMapTable map = linker.GenerateLinkedResult(new AlgoLibraryManager()).AlgoMapTable;
+            Assert.Equal(300, map.AlgoPartNumMap["P1"].SearchWidth);
+            Assert.Equal(800, map.AlgoPartNumMap["P2"].SearchWidth);
+        }
     }
 }

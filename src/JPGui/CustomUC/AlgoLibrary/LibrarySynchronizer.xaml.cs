@@ -143,7 +143,7 @@ namespace JPGui.CustomUC.AlgoLibrary
                         AlgoDatabaseManager linkedResult = new AlgoDatabaseManager();
                         // Link must run before GenerateLinkedResult, which builds its output from
                         // the state Link leaves in the linker.
-                        linker.Link(plxInfo, LocalGoldenLibrary.Instance.LibraryManager, oldDatabase);
+                        linker.Link(plxInfo, LocalGoldenLibrary.Instance.LibraryManager, oldDatabase, progLinkSetting.IgnoreSyncPartNumber);
                         //calll generate linked result
                         linkedResult = linker.GenerateLinkedResult(LocalSeedLibrary.Instance.LibraryManager);
 
