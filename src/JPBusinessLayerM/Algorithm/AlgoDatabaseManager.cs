@@ -190,8 +190,9 @@ namespace JPBusinessLayerM.Algorithm
         }
 
         /// <summary>
-        /// Writes every algorithm to a .dat file and copies the OCV model images beside it. On
-        /// failure it says why and gives false.
+        /// Writes every algorithm to a .dat file and copies the OCV model images into the folder
+        /// named after it beside it, where no other program's database writes. On failure it says
+        /// why and gives false.
         /// </summary>
         public bool WriteDatabaseAndOCV(string dat)
         {
@@ -207,7 +208,7 @@ namespace JPBusinessLayerM.Algorithm
                 }
                 List<AlternateAlgo> alternates = AlgoMapTable.AlternateAlgoMap.SelectMany(pair => pair.Value.Select(alt =>
                     new AlternateAlgo { DeviceName = pair.Key, AlternateDeviceName = alt.AlternateDeviceName })).ToList();
-                DatabaseFile.Write(dat, Algorithms, alternates, ocvImages, false);
+                DatabaseFile.Write(dat, Algorithms, alternates, ocvImages, false, Path.GetFileNameWithoutExtension(dat));
                 return true;
             }
             catch (Exception ex)

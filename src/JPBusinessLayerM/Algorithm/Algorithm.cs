@@ -179,7 +179,7 @@ namespace JPBusinessLayerM.Algorithm
             }
 
             string name = "jp_" + DeviceName;
-            DatabaseFile.Write(Path.Combine(dir, name, name + ".alg"), algorithms, records, ocvImages, true);
+            DatabaseFile.Write(Path.Combine(dir, name, name + ".alg"), algorithms, records, ocvImages, true, "");
         }
 
         #endregion

@@ -10,7 +10,8 @@ namespace JPBusinessLayerM.Algorithm
     /// (jp_name.alg): the XmlSerializer form of this class. An AlgoDatabase root with the Header
     /// attribute, every algorithm (OCV and alternate ones under their own device names, a parent
     /// naming its OCV checks in OcvNames), the alternate list and the OCV model images. Image
-    /// paths beside the file are stored as file names, so the folder can be moved.
+    /// paths beside the file (or in its image folder) are stored relative to it, so the folder
+    /// can be moved.
     /// </summary>
     [XmlRoot("AlgoDatabase")]
     public class DatabaseFile
@@ -64,11 +65,11 @@ namespace JPBusinessLayerM.Algorithm
         }
 
         /// <summary>
-        /// Writes a file. OCV model images (and component images when copyComponentImages is set)
-        /// are copied beside it.
+        /// Writes a file. OCV model images are copied into ocvImageFolder (relative to the file's
+        /// folder, "" for beside it), component images beside it when copyComponentImages is set.
         /// </summary>
         internal static void Write(string file, IEnumerable<Algorithm> algorithms, IEnumerable<AlternateAlgo> alternates,
-                                   Dictionary<string, string> ocvImages, bool copyComponentImages)
+                                   Dictionary<string, string> ocvImages, bool copyComponentImages, string ocvImageFolder)
         {
             string dir = Path.GetDirectoryName(Path.GetFullPath(file));
             Directory.CreateDirectory(dir);
@@ -78,12 +79,12 @@ namespace JPBusinessLayerM.Algorithm
                 Algorithm copy = algo.Clone();
                 copy.OcvNames = algo.OcvAlgorithms.Keys.ToList();
                 copy.AlgorithmImage.AlgorithmImagePathList = copy.AlgorithmImage.AlgorithmImagePathList
-                    .Select(p => _Local(dir, p, copyComponentImages)).ToList();
+                    .Select(p => _Local(dir, "", p, copyComponentImages)).ToList();
                 data.Algorithms.Add(copy);
             }
             foreach (KeyValuePair<string, string> image in ocvImages)
             {
-                data.OcvImages.Add(new OcvImage { ModelName = image.Key, Path = _Local(dir, image.Value, true) });
+                data.OcvImages.Add(new OcvImage { ModelName = image.Key, Path = _Local(dir, ocvImageFolder, image.Value, true) });
             }
             using (FileStream stream = File.Create(file))
             {
@@ -96,21 +97,24 @@ namespace JPBusinessLayerM.Algorithm
         #region Private Methods
 
         /// <summary>
-        /// The path to store for a file: its name when it is (or, with copy, is copied) into dir.
+        /// The path to store for a file: folder and name when it is (or, with copy, is copied)
+        /// into that folder of dir.
         /// </summary>
-        private static string _Local(string dir, string path, bool copy)
+        private static string _Local(string dir, string folder, string path, bool copy)
         {
             if (string.IsNullOrEmpty(path) || !File.Exists(path))
             {
                 return path;
             }
-            string local = Path.Combine(dir, Path.GetFileName(path));
+            string name = Path.Combine(folder, Path.GetFileName(path));
+            string local = Path.Combine(dir, name);
             bool isLocal = Path.GetFullPath(path) == local;
             if (copy && !isLocal)
             {
+                Directory.CreateDirectory(Path.GetDirectoryName(local));
                 File.Copy(path, local, true);
             }
-            return (copy || isLocal) ? Path.GetFileName(path) : path;
+            return (copy || isLocal) ? name : path;
         }
 
         private static string _Full(string dir, string path)

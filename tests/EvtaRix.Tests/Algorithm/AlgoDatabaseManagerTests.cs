@@ -29,12 +29,27 @@ namespace EvtaRix.Tests.Algorithm
             Assert.Equal("P1, P2", r.UserPartNumConcat);
             Assert.Same(r, loaded.AlgoMapTable.AlgoPartNumMap["P2"]);
             Assert.Equal(new[] { "c0402" }, loaded.AlgoMapTable.AlgoWithoutPartnum.Keys);
-            Assert.Equal(Path.Combine(Path.GetDirectoryName(dat), "ocv1.bmp"), r.OcvAlgorithms["ocv1"].OcvImagePath);
+            Assert.Equal(Path.Combine(Path.GetDirectoryName(dat), "prog", "ocv1.bmp"), r.OcvAlgorithms["ocv1"].OcvImagePath);
             Assert.True(r.OcvAlgorithms["ocv1"].IsIdentical(resistor.OcvAlgorithms["ocv1"], false));
             Assert.Same(r.OcvAlgorithms["ocv1"], loaded.AlgoMapTable.OcvAlgos["ocv1"]);
             Assert.Equal(950, r.AlternateAlgorithms["r0603_alt1"].Algo.SearchWidth);
             Assert.Equal("r0603_alt1", loaded.AlgoMapTable.AlternateAlgoMap["r0603"].Single().AlternateDeviceName);
             Assert.Equal(dat, loaded.GetProgramName(r));
+        }
+
+        [Fact]
+        public void ProgramsInOneFolderKeepTheirOwnOcvImages()
+        {
+            string folder = TestFolder.Create();
+            Database(Algo("r0603", 900, "P1").WithOcv("ocv1", 300, "X")).WriteDatabaseAndOCV(Path.Combine(folder, "progX.dat"));
+            Database(Algo("r0603", 900, "P1").WithOcv("ocv1", 300, "Y")).WriteDatabaseAndOCV(Path.Combine(folder, "progY.dat"));
+
+            foreach (string program in new[] { "X", "Y" })
+            {
+                AlgoDatabaseManager loaded = new AlgoDatabaseManager();
+                loaded.LoadDatabaseWithAlternate(Path.Combine(folder, "prog" + program + ".dat"));
+                Assert.Equal(program, File.ReadAllText(loaded.AlgoMapTable.OcvAlgos["ocv1"].OcvImagePath));
+            }
         }
 
         [Fact]
