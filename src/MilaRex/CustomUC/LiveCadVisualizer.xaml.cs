@@ -399,22 +399,16 @@ namespace JPGui.CustomUC
         }
 
         /// <summary>
-        /// load PLX over the board image that Scan Board saved for the program
-        /// (C:\drarotix\evtarix\boardimage\&lt;program&gt;\&lt;program&gt;.jpg, or its -resize.jpg copy
-        /// when the full image was above the size limit); without an image the CAD is shown alone
+        /// load PLX over the full-size board image that Scan Board saved for the program
+        /// (C:\drarotix\evtarix\boardimage\&lt;program&gt;\&lt;program&gt;.jpg: one pixel per camera
+        /// pixel, the scale the CAD is drawn at); without an image the CAD is shown alone
         /// </summary>
         /// <param name="plxFile">PLX file</param>
         public void LoadPlxWithImage(PlxFileParser plxFile)
         {
             string imagePath = @"C:\drarotix\evtarix\boardimage\" + plxFile.ProgramName + @"\" + plxFile.ProgramName;
             Clear();
-            // a resized copy left by an earlier, larger scan is older than the image: not used
-            if (System.IO.File.Exists(imagePath + "-resize.jpg")
-                && System.IO.File.GetLastWriteTime(imagePath + "-resize.jpg") >= System.IO.File.GetLastWriteTime(imagePath + ".jpg"))
-            {
-                _LoadImage(imagePath + "-resize.jpg");
-            }
-            else if (System.IO.File.Exists(imagePath + ".jpg"))
+            if (System.IO.File.Exists(imagePath + ".jpg"))
             {
                 _LoadImage(imagePath + ".jpg");
             }
