@@ -190,9 +190,9 @@ namespace JPBusinessLayerM.Algorithm
         }
 
         /// <summary>
-        /// Writes every algorithm to a .dat file and copies the OCV model images into the folder
-        /// named after it beside it, where no other program's database writes. On failure it says
-        /// why and gives false.
+        /// Writes every algorithm to a .dat file and copies the OCV model images into a folder of
+        /// the .dat's name beside it, where no other program's database writes. On failure it
+        /// says why and gives false.
         /// </summary>
         public bool WriteDatabaseAndOCV(string dat)
         {

@@ -106,7 +106,7 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
                                // Browsing again builds a fresh parser, so fiducials are not
                                // appended twice.
                                PlxFiducialViewModel clone = fid.Clone();
-                               clone.BoardId = 1; // a local fiducial of board 1
+                               clone.BoardId = 1; // A local fiducial of board 1.
                                _plxParser.Panel.Boards[0].Fiducials.Add(clone);
                            }
                         }
