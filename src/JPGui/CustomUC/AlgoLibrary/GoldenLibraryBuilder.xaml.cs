@@ -543,6 +543,11 @@ namespace JPGui.CustomUC.AlgoLibrary
             var selectedLibraryFolder = LocalGoldenLibrary.Instance.SelectedLibraryFolder;
             string jetAlgoLibPath = selectedLibraryFolder.LibraryFolder;
             string jetAlgoLibHistoryPath = selectedLibraryFolder.LibraryHistoryFolder;
+            if (_selectedDatabase == null)
+            {
+                MessageBox.Show("Please compare golden library first.");
+                return;
+            }
             bool successSave =
                     _resultDbManager.WriteAlgoDeviceConflictToJetAlgoLibrary(jetAlgoLibPath, jetAlgoLibHistoryPath,
                     _selectedDatabase.AlgoMapTable);
@@ -588,6 +593,11 @@ namespace JPGui.CustomUC.AlgoLibrary
         {
             var selectedLibraryFolder = LocalGoldenLibrary.Instance.SelectedLibraryFolder;
             string jetAlgoLibPath = selectedLibraryFolder.LibraryFolder;
+            if (_selectedDatabase == null)
+            {
+                MessageBox.Show("Please compare golden library first.");
+                return;
+            }
             bool successSave =
                     _resultDbManager.WritePartNumberConflictToJetAlgoLibrary(jetAlgoLibPath,
                     _selectedDatabase.AlgoMapTable);
@@ -633,6 +643,11 @@ namespace JPGui.CustomUC.AlgoLibrary
         {
             var selectedLibraryFolder = LocalGoldenLibrary.Instance.SelectedLibraryFolder;
             string jetAlgoLibPath = selectedLibraryFolder.LibraryFolder;
+            if (_selectedDatabase == null)
+            {
+                MessageBox.Show("Please compare golden library first.");
+                return;
+            }
             bool successSave =
                     _resultDbManager.WriteOCVConflictToJetAlgoLibrary(jetAlgoLibPath,
                     _selectedDatabase.AlgoMapTable);
