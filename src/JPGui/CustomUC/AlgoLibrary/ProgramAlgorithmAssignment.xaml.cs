@@ -161,6 +161,7 @@ namespace JPGui.CustomUC.AlgoLibrary
             {
                 if (algoManager.WriteDatabaseAndOCV(saveDlg.FileName))
                 {
+                    _plxParser.SaveToFile(UserControl_ProgramBrowser.SelectedProgram.PlxFullPath);
                     //Map COM to database using the parent folder and the file name
                     string tempPath = saveDlg.FileName;
                     // Builds "parentFolder/fileName" from the full save path. Example:
@@ -222,7 +223,6 @@ namespace JPGui.CustomUC.AlgoLibrary
                     AddSeedAlgo(_selectedDatabase, LocalGoldenLibrary.Instance.LibraryManager.AlgoDatabaseManager);
                 }
 
-                _plxParser.SaveToFile(UserControl_ProgramBrowser.SelectedProgram.PlxFullPath);
                 _SaveIntoDatFile(_selectedDatabase);
                 // Reloading rebuilds the list from the saved files so the grid shows the
                 // assignments as written.
@@ -394,11 +394,20 @@ namespace JPGui.CustomUC.AlgoLibrary
                             Algorithm algo = _algoDic[deviceType].Clone();
                             algo.UserPartNum.Clear();
                             algo.RenamePartNumber(vm.PartNumbers);
-                            // Unlike the branch above, this path does no clash renaming, so the
-                            // 25-character name is added as it stands even if it already exists.
+                            // As in the branch above, the name is renamed with a counter until it
+                            // is unused in the target database.
                             string devicename = (vm.DeviceType[0] + vm.PartNumbers).ToLower();
                             devicename = devicename.Substring(0, (devicename.Length >= 25) ? 25 : devicename.Length); 
                             algo.RenameDeviceName(devicename);
+                            int runningNumber = 0;
+                            while (_selectedDatabase.AlgoMapTable.AlgoDeviceMap.ContainsKey(algo.DeviceName))//rename the device name
+                            {
+                                runningNumber++;
+                                string suffix = runningNumber.ToString();
+                                devicename = (vm.DeviceType[0] + vm.PartNumbers).ToLower();
+                                devicename = devicename.Substring(0, Math.Min(devicename.Length, 25 - suffix.Length)) + suffix;
+                                algo.RenameDeviceName(devicename);
+                            }
                             AddAlgorithmIntoDatabase(algo);
                         }
                     }
@@ -478,10 +487,14 @@ namespace JPGui.CustomUC.AlgoLibrary
 
         /// <summary>
         /// Header checkbox ticks or clears every row. Resetting ItemsSource redraws the rows, since
-        /// the cell bindings may not refresh on their own. Shown data must be loaded first.
+        /// the cell bindings may not refresh on their own. Before data is loaded it does nothing.
         /// </summary>
         private void CheckBox_AlgorithmList_Checked(object sender, RoutedEventArgs e)
         {
+            if (_partNumberListView == null)
+            {
+                return;
+            }
             foreach (var vm in _partNumberListView)
             {
                 vm.IsAlgorithmSelected = true;
@@ -492,6 +505,10 @@ namespace JPGui.CustomUC.AlgoLibrary
 
         private void CheckBox_AlgorithmList_Unchecked(object sender, RoutedEventArgs e)
         {
+            if (_partNumberListView == null)
+            {
+                return;
+            }
             foreach (var vm in _partNumberListView)
             {
                 vm.IsAlgorithmSelected = false;
