@@ -63,7 +63,7 @@ namespace JPGui.CustomUC.AlgoLibrary
             {
                 if (TreeView_Program.SelectedItem != null)
                 {
-                    return (ProgramViewModel)((TreeViewItem)TreeView_Program.SelectedItem).Tag;
+                    return ((ProgramLinkViewModel)((TreeViewItem)TreeView_Program.SelectedItem).Tag).Program;
                 }
                 else
                 {
@@ -192,7 +192,11 @@ namespace JPGui.CustomUC.AlgoLibrary
 
         private void CheckBox_AutoSync_Checked(object sender, RoutedEventArgs e)
         {
-            // Assumes a program was clicked first; otherwise _currentSelectedProgram is null.
+            // Does nothing until a program has been clicked.
+            if (_currentSelectedProgram == null)
+            {
+                return;
+            }
             _currentSelectedProgram.LinkSetting.AutoSync = true;
             _currentSelectedProgram.LinkSetting.SaveToFile();
 
@@ -211,6 +215,10 @@ namespace JPGui.CustomUC.AlgoLibrary
         /// </summary>
         private void CheckBox_AutoSync_Unchecked(object sender, RoutedEventArgs e)
         {
+            if (_currentSelectedProgram == null)
+            {
+                return;
+            }
             _currentSelectedProgram.LinkSetting.AutoSync = false;
             _currentSelectedProgram.LinkSetting.SaveToFile();
 
@@ -288,6 +296,10 @@ namespace JPGui.CustomUC.AlgoLibrary
 
         private void CheckBox_AllPartNum_Checked(object sender, RoutedEventArgs e)
         {
+            if (_currentIgnorePartnumList == null)
+            {
+                return;
+            }
             foreach (PartNumberViewModel partNumVM in _currentIgnorePartnumList)
             {
                 partNumVM.IsSelected = true;
@@ -296,6 +308,10 @@ namespace JPGui.CustomUC.AlgoLibrary
 
         private void CheckBox_AllPartNum_Unchecked(object sender, RoutedEventArgs e)
         {
+            if (_currentIgnorePartnumList == null)
+            {
+                return;
+            }
             foreach (PartNumberViewModel partNumVM in _currentIgnorePartnumList)
             {
                 partNumVM.IsSelected = false;
@@ -350,6 +366,10 @@ namespace JPGui.CustomUC.AlgoLibrary
         /// </summary>
         private void ButtonDeletePartnum_Click(object sender, RoutedEventArgs e)
         {
+            if (_currentIgnorePartnumList == null)
+            {
+                return;
+            }
             List<PartNumberViewModel> currentList = new List<PartNumberViewModel>();
             int counter = 1;
             foreach (PartNumberViewModel partVM in _currentIgnorePartnumList)
