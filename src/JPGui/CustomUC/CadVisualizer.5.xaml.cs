@@ -713,9 +713,9 @@ namespace JPGui.CustomUC
             {
                 foreach (PlxComponentViewModel pcvm in board.Components)
                 {
-                    // New entries are appended to the existing list, so each merge adds another
-                    // full set of headers per component.
-                    List<EvtaRix.DataLayer.ExtendProperty> expList = pcvm.ExtendProperties.ExtendPropertiesList;
+                    // Each merge builds a fresh list, so the new headers replace any earlier set
+                    // for the component.
+                    List<EvtaRix.DataLayer.ExtendProperty> expList = new List<EvtaRix.DataLayer.ExtendProperty>();
                     EvtaRix.DataLayer.ExtendProperties newEx = new EvtaRix.DataLayer.ExtendProperties();
                     int uiCount = header.Count();
                     for (int i = 0; i < uiCount; i++)

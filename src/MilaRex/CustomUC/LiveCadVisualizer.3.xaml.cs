@@ -666,11 +666,9 @@ namespace JPGui.CustomUC
             {
                 foreach (var component in board.Components)
                 {
-                    // The new properties are appended to the component's existing list, which is
-                    // then reused as the list of a fresh ExtendProperties object. A second
-                    // conversion therefore adds another set of headers after the first instead of
-                    // replacing them.
-                    extendPropList = component.ExtendProperties.ExtendPropertiesList;
+                    // The new properties go into a fresh list, so a second conversion replaces
+                    // the first set of headers instead of adding another after it.
+                    extendPropList = new List<ExtendProperty>();
 
                     ExtendProperties newExtendProp = new ExtendProperties();
                     int headerCount = header.Count();
