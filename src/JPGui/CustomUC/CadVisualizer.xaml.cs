@@ -575,6 +575,8 @@ namespace JPGui.CustomUC
                         // The bound has to be set before _RedrawComponent, which converts it to
                         // pixels.
                         _CalculateComponentBound(component);
+                        // The caches were just recreated, so the label is rebuilt from scratch.
+                        component.DisplayRefdes = null;
                         _RedrawComponent(component);
 
                         _allDisplayComponents.Add(component.DisplayGeometry);
