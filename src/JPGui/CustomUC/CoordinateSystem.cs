@@ -210,6 +210,8 @@ namespace JPGui.CustomUC
            
             _UpdateUnitRatio();
             _UpdateMoveRatio();
+            _offsetX = 0.0;
+            _offsetY = 0.0;
             UpdateCurImageRect();
 
             _CalculateZoomStep();
@@ -352,6 +354,7 @@ namespace JPGui.CustomUC
                 _zoomScale = _unitRatio * _imageOriHeight / _viewWindowActualHeight;
             }
             _magnify = 1.0 / _zoomScale;
+            _prevMagnify = _magnify;
             
             _curWidth = _imageOriWidth * _magnify;
             _curHeight = _imageOriHeight * _magnify;
