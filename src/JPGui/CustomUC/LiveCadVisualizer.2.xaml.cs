@@ -388,7 +388,7 @@ namespace JPGui.CustomUC
                     // The loop looks for an earlier panel fiducial, NumberId below this one's, at
                     // the same X,Y. If one is found, the number label is left off so stacked marks
                     // do not print overlapping text.
-                    for (int i = 0; i < plxFiducialViewModel1.NumberId; i++)
+                    for (int i = 0; _plxFile.Panel.Fiducials != null && i < plxFiducialViewModel1.NumberId && i < _plxFile.Panel.Fiducials.Count; i++)
                     {
                         if (plxFiducialViewModel1.NumberId != i + 1 && plxFiducialViewModel1.X == _plxFile.Panel.Fiducials[i].X && plxFiducialViewModel1.Y == _plxFile.Panel.Fiducials[i].Y)
                         {
@@ -434,6 +434,7 @@ namespace JPGui.CustomUC
                         if (int3 >= 0)
                         {
                             plxBoardViewModel.Fiducials.Remove(plxFiducialViewModel2);
+                            int3 = plxFiducialViewModel2.BoardIndex;
                             // Empty boards are appended until the target index exists, so the Add
                             // below cannot go out of range.
                             if (_plxFile.Panel.Boards.Count <= int3)

@@ -227,8 +227,8 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
                 }
 
                 // Changing BoardId moves the fiducial from its current board to the board with
-                // that index. Boards are appended until that index exists. Example: with 2 boards
-                // and BoardId 4, boards 2, 3 and 4 are created.
+                // that id (index BoardId - 1). Boards are appended until it exists. Example: with 2 boards
+                // and BoardId 4, boards 3 and 4 are created.
                 if (e.PropertyName == "BoardId")
                 {
                     PlxFiducialViewModel fcVM = (PlxFiducialViewModel)sender;
@@ -243,15 +243,15 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
                         {
                             brdVM.Fiducials.Remove(fcVM);
                             //Add new board if current board count does not have enough item
-                            if (_plxFile.Panel.Boards.Count <= fcVM.BoardId)
+                            if (_plxFile.Panel.Boards.Count <= fcVM.BoardIndex)
                             {
-                                for (int ib = _plxFile.Panel.Boards.Count; ib <= fcVM.BoardId; ib++)
+                                for (int ib = _plxFile.Panel.Boards.Count; ib <= fcVM.BoardIndex; ib++)
                                 {
                                     _plxFile.Panel.Boards.Add(new PlxBoardViewModel());
                                 }
                             }
 
-                            _plxFile.Panel.Boards[fcVM.BoardId].Fiducials.Add(fcVM);
+                            _plxFile.Panel.Boards[fcVM.BoardIndex].Fiducials.Add(fcVM);
                             break;
                         }
                     }
