@@ -748,7 +748,7 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
                 }
             }
 
-            for (int i = 0; i < _plxFile.Panel.Boards.Count; i++)
+            for (int i = 0; _plxFile.Panel.Boards != null && i < _plxFile.Panel.Boards.Count; i++)
             {
                 PlxBoardViewModel brd = _plxFile.Panel.Boards[i];
 
@@ -763,7 +763,7 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
                 }
             }
 
-            for (int i = 0; i < _plxFile.Panel.Boards.Count; i++)
+            for (int i = 0; _plxFile.Panel.Boards != null && i < _plxFile.Panel.Boards.Count; i++)
             {
                 PlxBoardViewModel brdVM = _plxFile.Panel.Boards[i];
 
