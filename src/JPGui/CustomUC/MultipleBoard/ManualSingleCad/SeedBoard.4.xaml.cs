@@ -199,8 +199,8 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
                     }
                     else if (row > 1)
                     {
-                        // In the row-only case only the Y pitch is divided by the count; X is a
-                        // single fixed offset.
+                        // In the row-only case both offsets are divided by the count; X stays 0
+                        // without rotation.
                         var tmpDuplicateBoardComponentCadLocation =
                             _affineMatrix.Transform(
                                 new Point(locateBoard.MapComponents[0].XGantry, locateBoard.MapComponents[0].YGantry));
@@ -219,8 +219,8 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
                             case MappedComponent.Type.Fiducial:
                                 PlxFiducialViewModel locateFiducial = (PlxFiducialViewModel)locateBoard.MapComponents[0].RawElement;
                                 tmpSw.WriteLine("Calculate Pitch using fiducial : " + locateFiducial.X + ", " + locateFiducial.Y);
-                                // With a rotated remap, the raw X and Y differences are used, so
-                                // the fixed X offset below is applied to every row.
+                                // With a rotated remap, the raw X and Y differences are used, and
+                                // both are split per row below.
                                 if (locateBoard.RotationAngle != 0)
                                 {
                                     // adjusted for remapping rotation
@@ -276,6 +276,7 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
                         // row is above 1 here, so this is a real division. For example, -200 over
                         // 3 rows gives -66.67 per row.
                         pitchYPixel = pitchYPixel / (row - 1);
+                        pitchXPixel = pitchXPixel / (row - 1);
                         tmpSw.WriteLine("Calculated y pitch : " + pitchYPixel);
 
                         // create duplicate boards
@@ -299,10 +300,10 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
                                     for (int j = 0; j < count; j++)
                                     {
                                         newBoard.Components[j].Y = newBoard.Components[j].Y + shiftMachineY;
-                                        // pitchXPixel is not scaled by the row index, so every
-                                        // copy gets the same X offset, which stays 0 when there is
+                                        // pitchXPixel is scaled by the row index like Y, and it
+                                        // stays 0 when there is
                                         // no rotation.
-                                        newBoard.Components[j].X = newBoard.Components[j].X + (int)pitchXPixel;
+                                        newBoard.Components[j].X = newBoard.Components[j].X + (int)(pitchXPixel * i);
                                         newBoard.Components[j].BoardId = boardId;
                                         newBoard.Components[j].NumberId = _allDisplayComponents.Count + 1;
 
@@ -325,7 +326,7 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
                                     for (int j = 0; j < count; j++)
                                     {
                                         newBoard.Fiducials[j].Y = newBoard.Fiducials[j].Y + shiftMachineY;
-                                        newBoard.Fiducials[j].X = newBoard.Fiducials[j].X + (int)pitchXPixel;
+                                        newBoard.Fiducials[j].X = newBoard.Fiducials[j].X + (int)(pitchXPixel * i);
                                         newBoard.Fiducials[j].NumberId = _allLocalFiducials.Count + 1;
                                         newBoard.Fiducials[j].BoardId = boardId;
                                         newBoard.Fiducials[j].PropertyChanged += _LocalFiducialPropertyChangeEvent;
@@ -416,9 +417,10 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
                                 break;
                         }
 
-                        // column is above 1 here; the Y offset stays whole and is added unscaled
-                        // to every column.
+                        // column is above 1 here; the Y offset is split per column and scaled
+                        // like X.
                         pitchXPixel = pitchXPixel / (column - 1);
+                        pitchYPixel = pitchYPixel / (column - 1);
                         tmpSw.WriteLine("Calculated x pitch : " + pitchXPixel);
 
                         // create duplicate boards
@@ -442,7 +444,7 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
                                     for (int j = 0; j < count; j++)
                                     {
                                         newBoard.Components[j].X = newBoard.Components[j].X + shiftMachineX;
-                                        newBoard.Components[j].Y = newBoard.Components[j].Y + (int)pitchYPixel;
+                                        newBoard.Components[j].Y = newBoard.Components[j].Y + (int)(pitchYPixel * i);
                                         newBoard.Components[j].BoardId = boardId;
                                         newBoard.Components[j].NumberId = _allDisplayComponents.Count + 1;
 
@@ -465,7 +467,7 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
                                     for (int j = 0; j < count; j++)
                                     {
                                         newBoard.Fiducials[j].X = newBoard.Fiducials[j].X + shiftMachineX;
-                                        newBoard.Fiducials[j].Y = newBoard.Fiducials[j].Y + (int)pitchYPixel;
+                                        newBoard.Fiducials[j].Y = newBoard.Fiducials[j].Y + (int)(pitchYPixel * i);
                                         newBoard.Fiducials[j].NumberId = _allLocalFiducials.Count + 1;
                                         newBoard.Fiducials[j].BoardId = boardId;
                                         newBoard.Fiducials[j].PropertyChanged += _LocalFiducialPropertyChangeEvent;
