@@ -163,7 +163,10 @@ namespace JPGui.CustomUC
             _coorSys = new CoordinateSystem();
 
             _algoDbManager = new AlgoDatabaseManager();
-            _algoDbManager.SetResourceManager(new System.Resources.ResourceManager(LanguageSetting.StrLanguage, typeof(MainWindow).Assembly));
+            if (LanguageSetting.StrLanguage != null)
+            {
+                _algoDbManager.SetResourceManager(new System.Resources.ResourceManager(LanguageSetting.StrLanguage, typeof(MainWindow).Assembly));
+            }
 
             // Right-button release anywhere on the control opens its context menu.
             this.MouseRightButtonUp += new MouseButtonEventHandler(DataGrid_MouseRightButtonUp);

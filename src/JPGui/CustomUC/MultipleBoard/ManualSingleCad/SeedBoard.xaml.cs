@@ -163,9 +163,13 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
             this._ignoreComponentPropChanged = false;
             this._coorSys = new CoordinateSystem();
             this._algoDbManager = new AlgoDatabaseManager();
-            // The resource manager uses whatever StrLanguage holds at construction time.
+            // The resource manager uses whatever StrLanguage holds at construction time, and is
+            // set only when it is not null.
             // Set_Language builds its own manager and skips everything when that value is null.
-            this._algoDbManager.SetResourceManager(new ResourceManager(LanguageSetting.StrLanguage, typeof(MainWindow).Assembly));
+            if (LanguageSetting.StrLanguage != null)
+            {
+                this._algoDbManager.SetResourceManager(new ResourceManager(LanguageSetting.StrLanguage, typeof(MainWindow).Assembly));
+            }
             _generator = generator;
             this.MouseRightButtonUp += new System.Windows.Input.MouseButtonEventHandler(this.DataGrid_MouseRightButtonUp);
         }
