@@ -21,6 +21,7 @@ namespace JPGui.CustomUC.MultipleBoard.SingleCad
         private MultiBoardGenerator _generator;
         private CadVisualizer _cadVisualizer;
         private PlxFileParser _plxParser;
+        private PlxFileParser _sourcePlxFile;
         private string message1, message2, message3, message4, message5, message6;
         
         #region Interface IWizardWindow
@@ -31,7 +32,7 @@ namespace JPGui.CustomUC.MultipleBoard.SingleCad
         /// </summary>
         public bool MoveNextPage()
         {
-            if (_plxParser == null)
+            if (_plxParser == null || (_generator.PlxFile != _sourcePlxFile && _generator.PlxFile != _plxParser))
             {
                 MessageBoxResult popUp = MessageBox.Show(message5, message6, MessageBoxButton.YesNo, MessageBoxImage.Question);
                 if (popUp == MessageBoxResult.Yes)
@@ -130,6 +131,7 @@ namespace JPGui.CustomUC.MultipleBoard.SingleCad
 
             // Only the raw file and the two header rows are carried over; the board list starts
             // empty and is filled below.
+            _sourcePlxFile = _generator.PlxFile;
             _plxParser = new PlxFileParser();
             _plxParser.Panel = new PlxPanelViewModel();
             _plxParser.RawPlxFile = _generator.PlxFile.RawPlxFile;
