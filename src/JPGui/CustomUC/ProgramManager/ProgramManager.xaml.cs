@@ -209,7 +209,14 @@ namespace JPGui.CustomUC.ProgramManager
         private void ButtonRefresh_Click(object sender, RoutedEventArgs e)
         {
             _libraryRootPath = TextBox_LibraryRootPath.Text;
-            _LoadDatabases(_libraryRootPath);
+            try
+            {
+                _LoadDatabases(_libraryRootPath);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
 
         /// <summary>
@@ -299,11 +306,21 @@ namespace JPGui.CustomUC.ProgramManager
             MessageBoxResult result = MessageBox.Show("Are you sure want to delete program : " + _currentSelectedFilePath + "?", "Warning", MessageBoxButton.YesNo, MessageBoxImage.Question);
             if (result == MessageBoxResult.Yes)
             {
-                ClearFolder(_currentSelectedFilePath);
-                MessageBox.Show("Program delete successfully.");
+                try
+                {
+                    ClearFolder(_currentSelectedFilePath);
+                    MessageBox.Show("Program delete successfully.");
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
 
-                // Rebuilding collapses the tree, but the selection flags and path still refer to
-                // the deleted folder.
+                // Rebuilding collapses the tree, so the selection flags and path are cleared as
+                // well.
+                _isSelectFolder = false;
+                _isSelectFile = false;
+                _currentSelectedFilePath = "";
                 _LoadDatabases(_libraryRootPath);
             }
         }
