@@ -230,11 +230,16 @@ namespace JPGui.CustomUC
 
             int width = Math.Abs(x1 - x2);
             int height = Math.Abs(y1 - y2);
+            if (width == 0 || height == 0)
+            {
+                MessageBox.Show("Empty search box !!");
+                return;
+            }
             // The box corners are used as x1,y1 with the absolute span as size, so x1 and y1 must
             // be the top-left corner or the clone rectangle falls outside the image.
             Rectangle _cloneRect = new Rectangle(x1, y1, width, height);
             // Clone throws OutOfMemoryException when the rectangle is outside the bitmap or empty,
-            // so a zero-size search box stops the handler here.
+            // so a zero-size search box returns before this point.
             Bitmap _CloneBitmap = bm.Clone(_cloneRect, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
 
             saveJpeg(@"C:\drarotix\img\allView.jpg", _CloneBitmap, 100);
@@ -281,9 +286,9 @@ namespace JPGui.CustomUC
             //
             // loads the variable address of 2 images from INI
             //
-            string[] lines = System.IO.File.ReadAllLines(@"C:\drarotix\HeightMap.ini");
             try
             {
+                string[] lines = System.IO.File.ReadAllLines(@"C:\drarotix\HeightMap.ini");
                 // pretty_unsafe 
                 int pVar = Int32.Parse(lines[0].Split(':')[1].Trim(), System.Globalization.NumberStyles.AllowHexSpecifier);
                 int pVarRaw = Int32.Parse(lines[1].Split(':')[1].Trim(), System.Globalization.NumberStyles.AllowHexSpecifier);
@@ -452,6 +457,11 @@ namespace JPGui.CustomUC
             {
                 MessageBox.Show("Algorithm found");
                 algo = _AlgoDatabaseManager.AlgoMapTable.AlgoDeviceMap[deviceName];
+            }
+            else
+            {
+                MessageBox.Show("Algorithm not found !!");
+                return;
             }
 
             MessageBox.Show("Saving....");
