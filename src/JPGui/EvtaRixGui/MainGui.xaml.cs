@@ -412,10 +412,10 @@ namespace JPGui.EvtaRixGui
             else
             {
                 // Reloads _rcManager before it is read; if no language is set it is still null
-                // here and GetString would throw.
+                // here and the texts are left empty.
                 Set_Language();
-                string message = _rcManager.GetString("MainGui_message");
-                string messageTitle = _rcManager.GetString("MainGui_messageTitle");
+                string message = _rcManager != null ? _rcManager.GetString("MainGui_message") : null;
+                string messageTitle = _rcManager != null ? _rcManager.GetString("MainGui_messageTitle") : null;
 
 
                 MessageBoxResult result = MessageBox.Show(message, messageTitle,
