@@ -227,6 +227,8 @@ namespace JPGui.CustomUC
             if (_plxFile.Panel.Fiducials != null)
             {
                 //transform panel fiducials
+                // Panel fiducials are redrawn by their X/Y change handler, which the flag does
+                // not stop.
                 for (int i = 0; i < _plxFile.Panel.Fiducials.Count; i++)
                 {
                     PlxFiducialViewModel fiducial = _plxFile.Panel.Fiducials[i];
@@ -236,6 +238,7 @@ namespace JPGui.CustomUC
                     fiducial.Y = p.Y;
                 }
             }
+            _allDisplayLocalFiducials.Clear();
 
             //transform board fiducials
             for (int i = 0; i < _plxFile.Panel.Boards.Count; i++)
@@ -250,6 +253,8 @@ namespace JPGui.CustomUC
                         mirrorTransform.Transform(ref p);
                         fiducial.X = p.X;
                         fiducial.Y = p.Y;
+                        _RedrawFiducial(fiducial);
+                        _allDisplayLocalFiducials.Add(fiducial.DisplayFiducial);
                     }
                 }
             }
@@ -371,6 +376,8 @@ namespace JPGui.CustomUC
             if (_plxFile.Panel.Fiducials != null)
             {
                 int totalFiducial = _plxFile.Panel.Fiducials.Count;
+                // Panel fiducials are redrawn by their X/Y change handler, which the flag does
+                // not stop.
                 for (int i = 0; i < totalFiducial; i++)
                 {
                     PlxFiducialViewModel fiducial = _plxFile.Panel.Fiducials[i];
@@ -380,6 +387,7 @@ namespace JPGui.CustomUC
                     fiducial.Y = p.Y;
                 }
             }
+            _allDisplayLocalFiducials.Clear();
             //transform board fiducials
             for (int i = 0; i < _plxFile.Panel.Boards.Count; i++)
             {
@@ -393,6 +401,8 @@ namespace JPGui.CustomUC
                         rotateTransform.Rotate(ref p);
                         fiducial.X = p.X;
                         fiducial.Y = p.Y;
+                        _RedrawFiducial(fiducial);
+                        _allDisplayLocalFiducials.Add(fiducial.DisplayFiducial);
                     }
                 }
             }            
