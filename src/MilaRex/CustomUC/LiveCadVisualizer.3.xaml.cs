@@ -396,6 +396,7 @@ namespace JPGui.CustomUC
                 // _allComponents and _allDisplayComponents being filled in the same order, one
                 // entry each per component, as the arrangement reset does.
                 int indexOfRefdes = _allDisplayComponents.IndexOf(_selectedDisplayComponents.ElementAt(i));
+                if (indexOfRefdes < 0) continue;
 
                 PlxComponentViewModel selectedComponent = _allComponents.ElementAt(indexOfRefdes);
                 if (selectedComponent.Contain(refdesName))
