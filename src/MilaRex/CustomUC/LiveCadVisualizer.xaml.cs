@@ -740,9 +740,9 @@ namespace JPGui.CustomUC
                                           bmp.Height,
                                           displayRectangle.ActualWidth,
                                           displayRectangle.ActualHeight);
-            // PixelPerMicron is divided on every call, so each further image load scales it again
-            // rather than resetting it.
-            PixelPerMicron =  PixelPerMicron / _coorSys.UnitRatio;
+            // PixelPerMicron is derived from the camera resolution, so repeated image loads do
+            // not compound it.
+            PixelPerMicron =  1 / CameraResolution / _coorSys.UnitRatio;
 
             // re-calculate the ImageToScreenRatio and ScreenToImageRatio in visualizer
             _InvalidateDisplayImages();
