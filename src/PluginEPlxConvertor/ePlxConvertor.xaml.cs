@@ -82,6 +82,7 @@ namespace PluginEPlxConvertor
 					MessageBox.Show("File doesn't exist.");
 				}
 			}
+			firstTime = false;
 		}
 
 		//clears data grid
@@ -420,8 +421,15 @@ namespace PluginEPlxConvertor
 				// Convert.ToChar(string) throws unless the text is exactly one character.
 				if (!(String.IsNullOrWhiteSpace(SeparatorInput.Text)))
 				{
-					separatorList.Add(System.Convert.ToChar(SeparatorInput.Text));
-					_readFile(_fileName, skipfirstLineNo, skiplastLineNo);
+					if (SeparatorInput.Text.Length == 1)
+					{
+						separatorList.Add(System.Convert.ToChar(SeparatorInput.Text));
+						_readFile(_fileName, skipfirstLineNo, skiplastLineNo);
+					}
+					else
+					{
+						MessageBox.Show("Separator must be a single character.");
+					}
 				}
 				else
 				{
@@ -439,8 +447,11 @@ namespace PluginEPlxConvertor
 			{
 				if (!(String.IsNullOrWhiteSpace(SeparatorInput.Text)))
 				{
-					separatorList.Remove(System.Convert.ToChar(SeparatorInput.Text));
-					_readFile(_fileName, skipfirstLineNo, skiplastLineNo);
+					if (SeparatorInput.Text.Length == 1)
+					{
+						separatorList.Remove(System.Convert.ToChar(SeparatorInput.Text));
+						_readFile(_fileName, skipfirstLineNo, skiplastLineNo);
+					}
 				}
 				else
 				{
@@ -964,17 +975,18 @@ namespace PluginEPlxConvertor
 
 					headerComboBox = (ComboBox)DataGridColumns.Header;
 					headervalue = headerComboBox.Text;
+					int colIndex = DataGrid_Plx.Columns.IndexOf(DataGridColumns);
 					
 					switch (headervalue)
 					{
 						case "Reference Designator":
 							
-							// DisplayIndex is used as the index into the row array. This matches
-							// the binding index "[i]" only while the columns keep their original
-							// order.
-							if (!(String.IsNullOrEmpty(items[DataGridColumns.DisplayIndex])))
+							// The column's position in Columns is used as the index into the row
+							// array. This matches the binding index "[i]" even after the columns
+							// are reordered.
+							if (!(String.IsNullOrEmpty(items[colIndex])))
 							{
-								RefDes = items[DataGridColumns.DisplayIndex];
+								RefDes = items[colIndex];
 								RefDes = RefDes.ToLower();
 								// Only the text after the last colon is kept, after lowercasing,
 								// so "Board:U12" becomes "u12".
@@ -993,15 +1005,17 @@ namespace PluginEPlxConvertor
 							
 							break;
 						case "--Select--":
-							// Unmapped and blank columns add no entry to containNull or
-							// conversionError.
+							// Unmapped columns add no entry to containNull or conversionError.
+							// Blank ones add a false entry, as convertValidate counts them.
 							continue;
 						case "":
+							containNull.Add(false);
+							conversionError.Add(false);
 							continue;
 						default :
-							if (!(String.IsNullOrEmpty(items[DataGridColumns.DisplayIndex])))
+							if (!(String.IsNullOrEmpty(items[colIndex])))
 							{
-								csvdata.Add(items[DataGridColumns.DisplayIndex]);
+								csvdata.Add(items[colIndex]);
 								containNull.Add(false);
 								conversionError.Add(false);
 							}
@@ -1046,9 +1060,9 @@ namespace PluginEPlxConvertor
 				// A row goes either to the error list or to the output, never both.
 				if (!containNull.Contains(true) && !conversionError.Contains(true))
 				{
-					// The lowercased designator is the dictionary key. Dictionary.Add throws
-					// ArgumentException if two complete rows produce the same key.
-					_extendInfoList.Add(RefDes, csvdata);
+					// The lowercased designator is the dictionary key. A later complete row with
+					// the same key replaces the earlier one.
+					_extendInfoList[RefDes] = csvdata;
 				}
 			}
 			#region Error Message
