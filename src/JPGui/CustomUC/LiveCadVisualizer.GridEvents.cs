@@ -4,12 +4,11 @@ namespace JPGui.CustomUC
     {
         private void _DrawRuller()
         {
-            if ((object)RullerGeometryDrawing.Geometry == null)
+            if (RullerGeometryDrawing.Geometry == null)
             {
-                RullerGeometryDrawing.Geometry = (System.Windows.Media.Geometry)(new System.Windows.Media.GeometryGroup());
+                RullerGeometryDrawing.Geometry = new System.Windows.Media.GeometryGroup();
             }
-            System.Windows.Media.GeometryGroup geometryGroup = (System.Windows.Media.GeometryGroup)RullerGeometryDrawing.Geometry;
-            System.Windows.Media.GeometryGroup geometry = geometryGroup;
+            System.Windows.Media.GeometryGroup geometry = (System.Windows.Media.GeometryGroup)RullerGeometryDrawing.Geometry;
             // A new group is built and assigned at the end, so the previous ruler is dropped as a
             // whole and repeated calls never pile up lines.
             geometry = new System.Windows.Media.GeometryGroup();
@@ -17,160 +16,154 @@ namespace JPGui.CustomUC
             // The panel bound is in microns. Screen X is micron·PixelPerMicron minus the reference
             // X. Screen Y is the reference Y minus micron·PixelPerMicron, so +Y points up on
             // screen.
-            System.Windows.Rect rect = new System.Windows.Rect((double)(int)(((double)panelBound.X * PixelPerMicron) - _coorSysReferencePt.X), (double)(int)(_coorSysReferencePt.Y - ((double)panelBound.Y * PixelPerMicron)), (double)panelBound.Width, (double)panelBound.Height);
-            // num is how far the rulers sit outside the panel edge, and num2 is the half length of
-            // each tick. Both are in drawing units, so they are not scaled by PixelPerMicron.
-            double num = 500.0;
-            double num2 = 150.0;
-            // This is the horizontal ruler, drawn num below the panel's lower edge (Y − Height).
-            // It starts num left of the panel and ends num right of it.
-            System.Windows.Point point1 = new System.Windows.Point((((double)panelBound.X * PixelPerMicron) - num) - _coorSysReferencePt.X, (_coorSysReferencePt.Y + num) - (((double)panelBound.Y - (double)panelBound.Height) * PixelPerMicron));
-            System.Windows.Point point2 = new System.Windows.Point((((double)(panelBound.X + panelBound.Width) * PixelPerMicron) - _coorSysReferencePt.X) + num, (_coorSysReferencePt.Y + num) - (((double)panelBound.Y - (double)panelBound.Height) * PixelPerMicron));
-            geometry.Children.Add((System.Windows.Media.Geometry)new System.Windows.Media.LineGeometry(point1, point2));
-            // The tick at the panel's right edge spans num2 above and below the ruler line.
-            // point5/point6 below make the matching tick at the left edge.
-            System.Windows.Point point3 = new System.Windows.Point((((double)(panelBound.X + panelBound.Width) * PixelPerMicron) - _coorSysReferencePt.X), ((_coorSysReferencePt.Y + num) - num2) - (((double)panelBound.Y - (double)panelBound.Height) * PixelPerMicron));
-            System.Windows.Point point4 = new System.Windows.Point((((double)(panelBound.X + panelBound.Width) * PixelPerMicron) - _coorSysReferencePt.X), ((_coorSysReferencePt.Y + num) + num2) - (((double)panelBound.Y - (double)panelBound.Height) * PixelPerMicron));
-            geometry.Children.Add((System.Windows.Media.Geometry)new System.Windows.Media.LineGeometry(point3, point4));
-            System.Windows.Point point5 = new System.Windows.Point((((double)panelBound.X * PixelPerMicron) - _coorSysReferencePt.X), ((_coorSysReferencePt.Y + num) - num2) - (((double)panelBound.Y - (double)panelBound.Height) * PixelPerMicron));
-            System.Windows.Point point6 = new System.Windows.Point((((double)panelBound.X * PixelPerMicron) - _coorSysReferencePt.X), ((_coorSysReferencePt.Y + num) + num2) - (((double)panelBound.Y - (double)panelBound.Height) * PixelPerMicron));
-            geometry.Children.Add((System.Windows.Media.Geometry)new System.Windows.Media.LineGeometry(point5, point6));
-            double num3 = num2 * 2.0;
-            double num4 = num2 * 2.0;
-            // These two strokes start at the ruler's right end and slant back by 2·num2 to the
-            // tick's top and bottom Y. Together they form the +X arrowhead.
-            System.Windows.Point point7 = new System.Windows.Point(point2.X, point2.Y);
-            System.Windows.Point point8 = new System.Windows.Point(point2.X - num3, point4.Y);
-            geometry.Children.Add((System.Windows.Media.Geometry)new System.Windows.Media.LineGeometry(point7, point8));
-            System.Windows.Point point9 = new System.Windows.Point(point2.X, point2.Y);
-            System.Windows.Point point10 = new System.Windows.Point(point9.X - num3, point3.Y);
-            geometry.Children.Add((System.Windows.Media.Geometry)new System.Windows.Media.LineGeometry(point9, point10));
+            System.Windows.Rect rect = new System.Windows.Rect((int)((panelBound.X * PixelPerMicron) - _coorSysReferencePt.X), (int)(_coorSysReferencePt.Y - (panelBound.Y * PixelPerMicron)), panelBound.Width, panelBound.Height);
+            // rulerOffset is how far the rulers sit outside the panel edge, and tickHalfLength is
+            // the half length of each tick. Both are in drawing units, so they are not scaled by
+            // PixelPerMicron.
+            double rulerOffset = 500.0;
+            double tickHalfLength = 150.0;
+            // This is the horizontal ruler, drawn rulerOffset below the panel's lower edge
+            // (Y − Height). It starts rulerOffset left of the panel and ends rulerOffset right of it.
+            System.Windows.Point xRulerStart = new System.Windows.Point(((panelBound.X * PixelPerMicron) - rulerOffset) - _coorSysReferencePt.X, (_coorSysReferencePt.Y + rulerOffset) - (((double)panelBound.Y - panelBound.Height) * PixelPerMicron));
+            System.Windows.Point xRulerEnd = new System.Windows.Point((((panelBound.X + panelBound.Width) * PixelPerMicron) - _coorSysReferencePt.X) + rulerOffset, (_coorSysReferencePt.Y + rulerOffset) - (((double)panelBound.Y - panelBound.Height) * PixelPerMicron));
+            geometry.Children.Add(new System.Windows.Media.LineGeometry(xRulerStart, xRulerEnd));
+            // The tick at the panel's right edge spans tickHalfLength above and below the ruler
+            // line. leftTickTop/leftTickBottom below make the matching tick at the left edge.
+            System.Windows.Point rightTickTop = new System.Windows.Point((((panelBound.X + panelBound.Width) * PixelPerMicron) - _coorSysReferencePt.X), ((_coorSysReferencePt.Y + rulerOffset) - tickHalfLength) - (((double)panelBound.Y - panelBound.Height) * PixelPerMicron));
+            System.Windows.Point rightTickBottom = new System.Windows.Point((((panelBound.X + panelBound.Width) * PixelPerMicron) - _coorSysReferencePt.X), ((_coorSysReferencePt.Y + rulerOffset) + tickHalfLength) - (((double)panelBound.Y - panelBound.Height) * PixelPerMicron));
+            geometry.Children.Add(new System.Windows.Media.LineGeometry(rightTickTop, rightTickBottom));
+            System.Windows.Point leftTickTop = new System.Windows.Point(((panelBound.X * PixelPerMicron) - _coorSysReferencePt.X), ((_coorSysReferencePt.Y + rulerOffset) - tickHalfLength) - (((double)panelBound.Y - panelBound.Height) * PixelPerMicron));
+            System.Windows.Point leftTickBottom = new System.Windows.Point(((panelBound.X * PixelPerMicron) - _coorSysReferencePt.X), ((_coorSysReferencePt.Y + rulerOffset) + tickHalfLength) - (((double)panelBound.Y - panelBound.Height) * PixelPerMicron));
+            geometry.Children.Add(new System.Windows.Media.LineGeometry(leftTickTop, leftTickBottom));
+            double arrowheadLength = tickHalfLength * 2.0;
+            // These two strokes start at the ruler's right end and slant back by 2·tickHalfLength
+            // to the tick's top and bottom Y. Together they form the +X arrowhead.
+            System.Windows.Point xArrowLowerStart = new System.Windows.Point(xRulerEnd.X, xRulerEnd.Y);
+            System.Windows.Point xArrowLowerEnd = new System.Windows.Point(xRulerEnd.X - arrowheadLength, rightTickBottom.Y);
+            geometry.Children.Add(new System.Windows.Media.LineGeometry(xArrowLowerStart, xArrowLowerEnd));
+            System.Windows.Point xArrowUpperStart = new System.Windows.Point(xRulerEnd.X, xRulerEnd.Y);
+            System.Windows.Point xArrowUpperEnd = new System.Windows.Point(xArrowUpperStart.X - arrowheadLength, rightTickTop.Y);
+            geometry.Children.Add(new System.Windows.Media.LineGeometry(xArrowUpperStart, xArrowUpperEnd));
             System.Windows.Media.FormattedText formattedText = new System.Windows.Media.FormattedText("0", System.Threading.Thread.CurrentThread.CurrentCulture, System.Windows.FlowDirection.LeftToRight, _textTypeFace, 200.0, _textBrush);
-            System.Windows.Media.Geometry geometry2 = formattedText.BuildGeometry(new System.Windows.Point(point5.X - (num2 / 2.0), point5.Y + (num2 * 3.0)));
-            geometry.Children.Add(geometry2);
+            System.Windows.Media.Geometry xZeroLabel = formattedText.BuildGeometry(new System.Windows.Point(leftTickTop.X - (tickHalfLength / 2.0), leftTickTop.Y + (tickHalfLength * 3.0)));
+            geometry.Children.Add(xZeroLabel);
             // The width label is in millimetres, rounded to two places. For example, 123456 µm
             // becomes 123.46 mm.
-            double num5 = System.Math.Round((double)panelBound.Width / 1000.0, 2);
-            System.Windows.FlowDirection dir = System.Windows.FlowDirection.LeftToRight;
+            double widthMm = System.Math.Round(panelBound.Width / 1000.0, 2);
             // The text uses the current culture, so the decimal separator in the label follows the
             // user's locale.
-            formattedText = new System.Windows.Media.FormattedText((string)(num5.ToString() + " mm"), System.Threading.Thread.CurrentThread.CurrentCulture, dir, _textTypeFace, 200.0, _textBrush);
-            System.Windows.Media.Geometry geometry3 = formattedText.BuildGeometry(new System.Windows.Point(point3.X - num3, point3.Y + (num2 * 3.0)));
-            geometry.Children.Add(geometry3);
-            System.Windows.FlowDirection flowDirection = System.Windows.FlowDirection.LeftToRight;
-            formattedText = new System.Windows.Media.FormattedText("+X-axis", System.Threading.Thread.CurrentThread.CurrentCulture, flowDirection, _textTypeFace, 200.0, _textBrush);
-            System.Windows.Media.Geometry geometry4 = formattedText.BuildGeometry(new System.Windows.Point(point2.X + num2, point2.Y - 100.0));
-            geometry.Children.Add(geometry4);
-            // The vertical ruler sits num left of the panel. It runs from the lower edge (Y −
-            // Height) up num past the upper edge (Y).
-            System.Windows.Point point13 = new System.Windows.Point((((double)panelBound.X * PixelPerMicron) - num) - _coorSysReferencePt.X, (_coorSysReferencePt.Y + num) - (((double)panelBound.Y - (double)panelBound.Height) * PixelPerMicron));
-            System.Windows.Point point14 = new System.Windows.Point((((double)panelBound.X * PixelPerMicron) - num) - _coorSysReferencePt.X, (_coorSysReferencePt.Y - num) - ((double)panelBound.Y * PixelPerMicron));
-            geometry.Children.Add((System.Windows.Media.Geometry)new System.Windows.Media.LineGeometry(point13, point14));
-            System.Windows.Point point15 = new System.Windows.Point((((double)panelBound.X * PixelPerMicron) - num) - num2 - _coorSysReferencePt.X, (_coorSysReferencePt.Y - ((double)panelBound.Y * PixelPerMicron)));
-            System.Windows.Point point16 = new System.Windows.Point((((double)panelBound.X * PixelPerMicron) - num) + num2 - _coorSysReferencePt.X, (_coorSysReferencePt.Y - ((double)panelBound.Y * PixelPerMicron)));
-            geometry.Children.Add((System.Windows.Media.Geometry)new System.Windows.Media.LineGeometry(point15, point16));
-            System.Windows.Point point17 = new System.Windows.Point((((double)panelBound.X * PixelPerMicron) - num) - num2 - _coorSysReferencePt.X, (_coorSysReferencePt.Y - (((double)panelBound.Y - (double)panelBound.Height) * PixelPerMicron)));
-            System.Windows.Point point18 = new System.Windows.Point((((double)panelBound.X * PixelPerMicron) - num) + num2 - _coorSysReferencePt.X, (_coorSysReferencePt.Y - (((double)panelBound.Y - (double)panelBound.Height) * PixelPerMicron)));
-            geometry.Children.Add((System.Windows.Media.Geometry)new System.Windows.Media.LineGeometry(point17, point18));
-            // These two strokes run from the ruler's top end down 2·num2 to either side of the top
-            // tick. Together they form the +Y arrowhead.
-            System.Windows.Point point19 = new System.Windows.Point(point14.X, point14.Y);
-            System.Windows.Point point20 = new System.Windows.Point(point16.X, point14.Y + (num2 * 2.0));
-            geometry.Children.Add((System.Windows.Media.Geometry)new System.Windows.Media.LineGeometry(point19, point20));
-            System.Windows.Point point21 = new System.Windows.Point(point14.X, point14.Y);
-            System.Windows.Point point22 = new System.Windows.Point(point15.X, point14.Y + (num2 * 2.0));
-            geometry.Children.Add((System.Windows.Media.Geometry)new System.Windows.Media.LineGeometry(point21, point22));
-            System.Windows.FlowDirection flowDirection2 = System.Windows.FlowDirection.LeftToRight;
-            formattedText = new System.Windows.Media.FormattedText("0", System.Threading.Thread.CurrentThread.CurrentCulture, flowDirection2, _textTypeFace, 200.0, _textBrush);
-            System.Windows.Media.Geometry geometry5 = formattedText.BuildGeometry(new System.Windows.Point(point17.X - (num2 * 2.0), point17.Y - 100.0));
-            geometry.Children.Add(geometry5);
-            double num6 = System.Math.Round((double)panelBound.Height / 1000.0, 2);
-            System.Windows.FlowDirection flowDirection3 = System.Windows.FlowDirection.LeftToRight;
-            formattedText = new System.Windows.Media.FormattedText((string)(num6.ToString() + " mm"), System.Threading.Thread.CurrentThread.CurrentCulture, flowDirection3, _textTypeFace, 200.0, _textBrush);
-            double num7 = num2 * 2.0;
-            // Subtracting the text width right-aligns the height label so it ends 2·num2 left of
-            // the tick, whatever its length.
-            System.Windows.Media.Geometry geometry6 = formattedText.BuildGeometry(new System.Windows.Point((point15.X - num7) - formattedText.Width, point15.Y - 100.0));
-            geometry.Children.Add(geometry6);
-            System.Windows.FlowDirection flowDirection4 = System.Windows.FlowDirection.LeftToRight;
-            formattedText = new System.Windows.Media.FormattedText("+Y-axis", System.Threading.Thread.CurrentThread.CurrentCulture, flowDirection4, _textTypeFace, 200.0, _textBrush);
-            System.Windows.Media.Geometry geometry7 = formattedText.BuildGeometry(new System.Windows.Point(point14.X - (num2 * 2.0), point14.Y - (num2 * 2.0)));
-            geometry.Children.Add(geometry7);
+            formattedText = new System.Windows.Media.FormattedText(widthMm.ToString() + " mm", System.Threading.Thread.CurrentThread.CurrentCulture, System.Windows.FlowDirection.LeftToRight, _textTypeFace, 200.0, _textBrush);
+            System.Windows.Media.Geometry widthLabel = formattedText.BuildGeometry(new System.Windows.Point(rightTickTop.X - arrowheadLength, rightTickTop.Y + (tickHalfLength * 3.0)));
+            geometry.Children.Add(widthLabel);
+            formattedText = new System.Windows.Media.FormattedText("+X-axis", System.Threading.Thread.CurrentThread.CurrentCulture, System.Windows.FlowDirection.LeftToRight, _textTypeFace, 200.0, _textBrush);
+            System.Windows.Media.Geometry xAxisLabel = formattedText.BuildGeometry(new System.Windows.Point(xRulerEnd.X + tickHalfLength, xRulerEnd.Y - 100.0));
+            geometry.Children.Add(xAxisLabel);
+            // The vertical ruler sits rulerOffset left of the panel. It runs from the lower edge
+            // (Y − Height) up rulerOffset past the upper edge (Y).
+            System.Windows.Point yRulerBottom = new System.Windows.Point(((panelBound.X * PixelPerMicron) - rulerOffset) - _coorSysReferencePt.X, (_coorSysReferencePt.Y + rulerOffset) - (((double)panelBound.Y - panelBound.Height) * PixelPerMicron));
+            System.Windows.Point yRulerTop = new System.Windows.Point(((panelBound.X * PixelPerMicron) - rulerOffset) - _coorSysReferencePt.X, (_coorSysReferencePt.Y - rulerOffset) - (panelBound.Y * PixelPerMicron));
+            geometry.Children.Add(new System.Windows.Media.LineGeometry(yRulerBottom, yRulerTop));
+            System.Windows.Point topTickLeft = new System.Windows.Point(((panelBound.X * PixelPerMicron) - rulerOffset) - tickHalfLength - _coorSysReferencePt.X, (_coorSysReferencePt.Y - (panelBound.Y * PixelPerMicron)));
+            System.Windows.Point topTickRight = new System.Windows.Point(((panelBound.X * PixelPerMicron) - rulerOffset) + tickHalfLength - _coorSysReferencePt.X, (_coorSysReferencePt.Y - (panelBound.Y * PixelPerMicron)));
+            geometry.Children.Add(new System.Windows.Media.LineGeometry(topTickLeft, topTickRight));
+            System.Windows.Point bottomTickLeft = new System.Windows.Point(((panelBound.X * PixelPerMicron) - rulerOffset) - tickHalfLength - _coorSysReferencePt.X, (_coorSysReferencePt.Y - (((double)panelBound.Y - panelBound.Height) * PixelPerMicron)));
+            System.Windows.Point bottomTickRight = new System.Windows.Point(((panelBound.X * PixelPerMicron) - rulerOffset) + tickHalfLength - _coorSysReferencePt.X, (_coorSysReferencePt.Y - (((double)panelBound.Y - panelBound.Height) * PixelPerMicron)));
+            geometry.Children.Add(new System.Windows.Media.LineGeometry(bottomTickLeft, bottomTickRight));
+            // These two strokes run from the ruler's top end down 2·tickHalfLength to either side
+            // of the top tick. Together they form the +Y arrowhead.
+            System.Windows.Point yArrowRightStart = new System.Windows.Point(yRulerTop.X, yRulerTop.Y);
+            System.Windows.Point yArrowRightEnd = new System.Windows.Point(topTickRight.X, yRulerTop.Y + (tickHalfLength * 2.0));
+            geometry.Children.Add(new System.Windows.Media.LineGeometry(yArrowRightStart, yArrowRightEnd));
+            System.Windows.Point yArrowLeftStart = new System.Windows.Point(yRulerTop.X, yRulerTop.Y);
+            System.Windows.Point yArrowLeftEnd = new System.Windows.Point(topTickLeft.X, yRulerTop.Y + (tickHalfLength * 2.0));
+            geometry.Children.Add(new System.Windows.Media.LineGeometry(yArrowLeftStart, yArrowLeftEnd));
+            formattedText = new System.Windows.Media.FormattedText("0", System.Threading.Thread.CurrentThread.CurrentCulture, System.Windows.FlowDirection.LeftToRight, _textTypeFace, 200.0, _textBrush);
+            System.Windows.Media.Geometry yZeroLabel = formattedText.BuildGeometry(new System.Windows.Point(bottomTickLeft.X - (tickHalfLength * 2.0), bottomTickLeft.Y - 100.0));
+            geometry.Children.Add(yZeroLabel);
+            double heightMm = System.Math.Round(panelBound.Height / 1000.0, 2);
+            formattedText = new System.Windows.Media.FormattedText(heightMm.ToString() + " mm", System.Threading.Thread.CurrentThread.CurrentCulture, System.Windows.FlowDirection.LeftToRight, _textTypeFace, 200.0, _textBrush);
+            double heightLabelGap = tickHalfLength * 2.0;
+            // Subtracting the text width right-aligns the height label so it ends
+            // 2·tickHalfLength left of the tick, whatever its length.
+            System.Windows.Media.Geometry heightLabel = formattedText.BuildGeometry(new System.Windows.Point((topTickLeft.X - heightLabelGap) - formattedText.Width, topTickLeft.Y - 100.0));
+            geometry.Children.Add(heightLabel);
+            formattedText = new System.Windows.Media.FormattedText("+Y-axis", System.Threading.Thread.CurrentThread.CurrentCulture, System.Windows.FlowDirection.LeftToRight, _textTypeFace, 200.0, _textBrush);
+            System.Windows.Media.Geometry yAxisLabel = formattedText.BuildGeometry(new System.Windows.Point(yRulerTop.X - (tickHalfLength * 2.0), yRulerTop.Y - (tickHalfLength * 2.0)));
+            geometry.Children.Add(yAxisLabel);
             geometry.FillRule = System.Windows.Media.FillRule.Nonzero;
-            RullerGeometryDrawing.Geometry = (System.Windows.Media.Geometry)geometry;
+            RullerGeometryDrawing.Geometry = geometry;
         }
         private void _DrawOrigin()
         {
-            if ((object)OriginGeometryDrawing.Geometry == null)
+            if (OriginGeometryDrawing.Geometry == null)
             {
-                OriginGeometryDrawing.Geometry = (System.Windows.Media.Geometry)(new System.Windows.Media.GeometryGroup());
+                OriginGeometryDrawing.Geometry = new System.Windows.Media.GeometryGroup();
             }
-            System.Windows.Media.GeometryGroup geometryGroup = (System.Windows.Media.GeometryGroup)OriginGeometryDrawing.Geometry;
-            System.Windows.Media.GeometryGroup geometry = geometryGroup;
+            System.Windows.Media.GeometryGroup geometry = (System.Windows.Media.GeometryGroup)OriginGeometryDrawing.Geometry;
             // The origin marker is rebuilt from scratch each call, like the ruler.
             geometry = new System.Windows.Media.GeometryGroup();
             // The marker is a 5000 µm circle centred on micron 0,0. The corners start at ±2500.
-            int num3 = (int)(-((double)5000 * 0.5));
-            int num4 = (int)((double)5000 * 0.5);
-            int num1 = (int)((double)5000 * 0.5);
-            int num2 = (int)(-((double)5000 * 0.5));
+            int left = -2500;
+            int right = 2500;
+            int top = 2500;
+            int bottom = -2500;
             // When a background image is loaded, both corners first go through _affineMatrix and
             // only then are scaled and flipped. Without an image they are only scaled and flipped.
-            if ((object)ImageTuning.ImageSource != null)
+            if (ImageTuning.ImageSource != null)
             {
-                System.Windows.Point point1 = _affineMatrix.Transform(new System.Windows.Point((double)num3, (double)num1));
-                num3 = (int)point1.X;
-                num1 = (int)point1.Y;
-                System.Windows.Point point2 = _affineMatrix.Transform(new System.Windows.Point((double)num4, (double)num2));
-                num4 = (int)point2.X;
-                num2 = (int)point2.Y;
-                num1 = (int)((double)num1 * PixelPerMicron);
-                num2 = (int)((double)num2 * PixelPerMicron);
-                num3 = (int)((double)num3 * PixelPerMicron);
-                num4 = (int)((double)num4 * PixelPerMicron);
+                System.Windows.Point topLeft = _affineMatrix.Transform(new System.Windows.Point(left, top));
+                left = (int)topLeft.X;
+                top = (int)topLeft.Y;
+                System.Windows.Point bottomRight = _affineMatrix.Transform(new System.Windows.Point(right, bottom));
+                right = (int)bottomRight.X;
+                bottom = (int)bottomRight.Y;
+                top = (int)(top * PixelPerMicron);
+                bottom = (int)(bottom * PixelPerMicron);
+                left = (int)(left * PixelPerMicron);
+                right = (int)(right * PixelPerMicron);
                 // Y is flipped against the reference point, the same way as every other layer, so
                 // the origin lines up with the parts.
-                num1 = (int)_coorSysReferencePt.Y - num1;
-                num2 = (int)_coorSysReferencePt.Y - num2;
-                num3 -= (int)_coorSysReferencePt.X;
-                num4 -= (int)_coorSysReferencePt.X;
+                top = (int)_coorSysReferencePt.Y - top;
+                bottom = (int)_coorSysReferencePt.Y - bottom;
+                left -= (int)_coorSysReferencePt.X;
+                right -= (int)_coorSysReferencePt.X;
             }
             else
             {
-                num3 = (int)((double)num3 * PixelPerMicron);
-                num4 = (int)((double)num4 * PixelPerMicron);
-                num1 = (int)((double)num1 * PixelPerMicron);
-                num2 = (int)((double)num2 * PixelPerMicron);
-                num1 = (int)_coorSysReferencePt.Y - num1;
-                num2 = (int)_coorSysReferencePt.Y - num2;
-                num3 -= (int)_coorSysReferencePt.X;
-                num4 -= (int)_coorSysReferencePt.X;
+                left = (int)(left * PixelPerMicron);
+                right = (int)(right * PixelPerMicron);
+                top = (int)(top * PixelPerMicron);
+                bottom = (int)(bottom * PixelPerMicron);
+                top = (int)_coorSysReferencePt.Y - top;
+                bottom = (int)_coorSysReferencePt.Y - bottom;
+                left -= (int)_coorSysReferencePt.X;
+                right -= (int)_coorSysReferencePt.X;
             }
-            System.Windows.Rect rect = new System.Windows.Rect(new System.Windows.Point((double)num3, (double)num1), new System.Windows.Point((double)num4, (double)num2));
+            System.Windows.Rect rect = new System.Windows.Rect(new System.Windows.Point(left, top), new System.Windows.Point(right, bottom));
             System.Windows.Media.EllipseGeometry ellipseGeometry = new System.Windows.Media.EllipseGeometry(rect);
             // Each crosshair arm reaches four marker diameters (20000 µm) from the circle's
             // centre, scaled to drawing units.
-            int num5 = (int)((double)5000 * 4.0 * PixelPerMicron);
-            System.Windows.Media.LineGeometry lineGeometry1;
-            System.Windows.Media.LineGeometry lineGeometry2;
-            lineGeometry1 = new System.Windows.Media.LineGeometry(new System.Windows.Point(ellipseGeometry.Center.X - num5, ellipseGeometry.Center.Y), new System.Windows.Point(ellipseGeometry.Center.X + num5, ellipseGeometry.Center.Y));
-            lineGeometry2 = new System.Windows.Media.LineGeometry(new System.Windows.Point(ellipseGeometry.Center.X, ellipseGeometry.Center.Y - num5), new System.Windows.Point(ellipseGeometry.Center.X, ellipseGeometry.Center.Y + num5));
-            geometry.Children.Add((System.Windows.Media.Geometry)ellipseGeometry);
-            geometry.Children.Add((System.Windows.Media.Geometry)lineGeometry1);
-            geometry.Children.Add((System.Windows.Media.Geometry)lineGeometry2);
+            int crosshairArm = (int)(5000 * 4.0 * PixelPerMicron);
+            System.Windows.Media.LineGeometry horizontalLine;
+            System.Windows.Media.LineGeometry verticalLine;
+            horizontalLine = new System.Windows.Media.LineGeometry(new System.Windows.Point(ellipseGeometry.Center.X - crosshairArm, ellipseGeometry.Center.Y), new System.Windows.Point(ellipseGeometry.Center.X + crosshairArm, ellipseGeometry.Center.Y));
+            verticalLine = new System.Windows.Media.LineGeometry(new System.Windows.Point(ellipseGeometry.Center.X, ellipseGeometry.Center.Y - crosshairArm), new System.Windows.Point(ellipseGeometry.Center.X, ellipseGeometry.Center.Y + crosshairArm));
+            geometry.Children.Add(ellipseGeometry);
+            geometry.Children.Add(horizontalLine);
+            geometry.Children.Add(verticalLine);
             geometry.FillRule = System.Windows.Media.FillRule.Nonzero;
-            OriginGeometryDrawing.Geometry = (System.Windows.Media.Geometry)geometry;
+            OriginGeometryDrawing.Geometry = geometry;
         }
         private void _DrawSkipComponent()
         {
             // A fresh collection is made on every call. Crosses for parts that are no longer
             // skipped vanish, and the collection is then handed to the group's Children.
             _skipDisplayComponents = new System.Windows.Media.GeometryCollection();
-            if ((object)SkipComponentGeometryDrawing.Geometry == null)
+            if (SkipComponentGeometryDrawing.Geometry == null)
             {
-                SkipComponentGeometryDrawing.Geometry = (System.Windows.Media.Geometry)(new System.Windows.Media.GeometryGroup());
+                SkipComponentGeometryDrawing.Geometry = new System.Windows.Media.GeometryGroup();
             }
-            if ((object)GeometryGroup_SkipComponent == null)
+            if (GeometryGroup_SkipComponent == null)
             {
                 GeometryGroup_SkipComponent = new System.Windows.Media.GeometryGroup();
             }
@@ -189,29 +182,29 @@ namespace JPGui.CustomUC
         /// </summary>
         private void _RedrawSkipComponent(JPBusinessLayerM.Plx.PlxComponentViewModel c)
         {
-            int num1 = c.ComponentBound.Left;
-            int num2 = c.ComponentBound.Right;
-            int num3 = c.ComponentBound.Top;
-            int num4 = c.ComponentBound.Bottom;
+            int left = c.ComponentBound.Left;
+            int right = c.ComponentBound.Right;
+            int top = c.ComponentBound.Top;
+            int bottom = c.ComponentBound.Bottom;
 
-            num1 = (int)(num1 * PixelPerMicron);
-            num2 = (int)(num2 * PixelPerMicron);
-            num3 = (int)(num3 * PixelPerMicron);
-            num4 = (int)(num4 * PixelPerMicron);
+            left = (int)(left * PixelPerMicron);
+            right = (int)(right * PixelPerMicron);
+            top = (int)(top * PixelPerMicron);
+            bottom = (int)(bottom * PixelPerMicron);
 
-            // num pads the cross outward on every side. At 0 the cross meets the bound's corners
-            // exactly.
-            int num = 0;
-            num3 = (int)((int)_coorSysReferencePt.Y - num3 + (int)num);
-            num4 = (int)((int)_coorSysReferencePt.Y - num4 - (int)num);
-            num1 = (int)(num1 - (int)_coorSysReferencePt.X - (int)num);
-            num2 = (int)(num2 - (int)_coorSysReferencePt.X + (int)num);
-            System.Windows.Point point1 = new System.Windows.Point((double)num1, (double)num3);
-            System.Windows.Point point2 = new System.Windows.Point((double)num2, (double)num4);
-            System.Windows.Media.LineGeometry lineGeometry1 = new System.Windows.Media.LineGeometry(point1, point2);
-            System.Windows.Media.LineGeometry lineGeometry2 = new System.Windows.Media.LineGeometry(new System.Windows.Point((double)num1, (double)num4), new System.Windows.Point((double)num2, (double)num3));
-            _skipDisplayComponents.Add((System.Windows.Media.Geometry)lineGeometry1);
-            _skipDisplayComponents.Add((System.Windows.Media.Geometry)lineGeometry2);
+            // padding pads the cross outward on every side. At 0 the cross meets the bound's
+            // corners exactly.
+            int padding = 0;
+            top = (int)_coorSysReferencePt.Y - top + padding;
+            bottom = (int)_coorSysReferencePt.Y - bottom - padding;
+            left = left - (int)_coorSysReferencePt.X - padding;
+            right = right - (int)_coorSysReferencePt.X + padding;
+            System.Windows.Point topLeft = new System.Windows.Point(left, top);
+            System.Windows.Point bottomRight = new System.Windows.Point(right, bottom);
+            System.Windows.Media.LineGeometry topLeftToBottomRight = new System.Windows.Media.LineGeometry(topLeft, bottomRight);
+            System.Windows.Media.LineGeometry bottomLeftToTopRight = new System.Windows.Media.LineGeometry(new System.Windows.Point(left, bottom), new System.Windows.Point(right, top));
+            _skipDisplayComponents.Add(topLeftToBottomRight);
+            _skipDisplayComponents.Add(bottomLeftToTopRight);
         }
         /// <summary>
         /// With these cached drawings, WPF reuses a rendered bitmap while the zoom stays between
@@ -335,11 +328,11 @@ namespace JPGui.CustomUC
                             // Without an image, the coordinate system is sized from the bound
                             // converted to drawing units. For example, a 100000 µm span at 0.01
                             // PixelPerMicron gives 1000.
-                            int int1_1 = _coorSysBound.Right - _coorSysBound.Left;
-                            int int1_2 = _coorSysBound.Top - _coorSysBound.Bottom;
-                            int1_1 = (int)((double)int1_1 * PixelPerMicron);
-                            int1_2 = (int)((double)int1_2 * PixelPerMicron);
-                            _coorSys.InitCoordinateSystem(int1_1, int1_2, int1_1, int1_2, displayRectangle.ActualWidth, displayRectangle.ActualHeight);
+                            int width = _coorSysBound.Right - _coorSysBound.Left;
+                            int height = _coorSysBound.Top - _coorSysBound.Bottom;
+                            width = (int)(width * PixelPerMicron);
+                            height = (int)(height * PixelPerMicron);
+                            _coorSys.InitCoordinateSystem(width, height, width, height, displayRectangle.ActualWidth, displayRectangle.ActualHeight);
                         }
                         // These redraws run after InitCoordinateSystem because each of them reads
                         // the new reference point.
@@ -347,14 +340,14 @@ namespace JPGui.CustomUC
                         _RedrawPanel(_plxFile.Panel);
                         for (int i = 0; i < _plxFile.Panel.Boards.Count; i++)
                         {
-                            JPBusinessLayerM.Plx.PlxBoardViewModel plxBoardViewModel2 = _plxFile.Panel.Boards[i];
-                            _RedrawBoard(plxBoardViewModel2);
-                            if (plxBoardViewModel2.Components != null)
+                            JPBusinessLayerM.Plx.PlxBoardViewModel board = _plxFile.Panel.Boards[i];
+                            _RedrawBoard(board);
+                            if (board.Components != null)
                             {
-                                int count = plxBoardViewModel2.Components.Count;
+                                int count = board.Components.Count;
                                 for (int j = 0; j < count; j++)
                                 {
-                                    JPBusinessLayerM.Plx.PlxComponentViewModel c = plxBoardViewModel2.Components[j];
+                                    JPBusinessLayerM.Plx.PlxComponentViewModel c = board.Components[j];
                                     _RedrawComponent(c);
                                 }
                             }
@@ -379,72 +372,72 @@ namespace JPGui.CustomUC
                 }
                 if (e.PropertyName == "X"|| e.PropertyName == "Y")
                 {
-                    JPBusinessLayerM.Plx.PlxFiducialViewModel plxFiducialViewModel1 = (JPBusinessLayerM.Plx.PlxFiducialViewModel)sender;
+                    JPBusinessLayerM.Plx.PlxFiducialViewModel fiducial = (JPBusinessLayerM.Plx.PlxFiducialViewModel)sender;
                     // The index is looked up before _RedrawFiducial runs, because that call
                     // replaces DisplayFiducial and the old geometry is the one stored in the list.
-                    int int1 = _allDisplayLocalFiducials.IndexOf(plxFiducialViewModel1.DisplayFiducial);
-                    _RedrawFiducial(plxFiducialViewModel1);
-                    bool flag = false;
+                    int displayIndex = _allDisplayLocalFiducials.IndexOf(fiducial.DisplayFiducial);
+                    _RedrawFiducial(fiducial);
+                    bool samePositionAsEarlier = false;
                     // The loop looks for an earlier panel fiducial, NumberId below this one's, at
                     // the same X,Y. If one is found, the number label is left off so stacked marks
                     // do not print overlapping text.
-                    for (int i = 0; _plxFile.Panel.Fiducials != null && i < plxFiducialViewModel1.NumberId && i < _plxFile.Panel.Fiducials.Count; i++)
+                    for (int i = 0; _plxFile.Panel.Fiducials != null && i < fiducial.NumberId && i < _plxFile.Panel.Fiducials.Count; i++)
                     {
-                        if (plxFiducialViewModel1.NumberId != i + 1 && plxFiducialViewModel1.X == _plxFile.Panel.Fiducials[i].X && plxFiducialViewModel1.Y == _plxFile.Panel.Fiducials[i].Y)
+                        if (fiducial.NumberId != i + 1 && fiducial.X == _plxFile.Panel.Fiducials[i].X && fiducial.Y == _plxFile.Panel.Fiducials[i].Y)
                         {
-                            flag = true;
+                            samePositionAsEarlier = true;
                             break;
                         }
                     }
-                    if (!flag)
+                    if (!samePositionAsEarlier)
                     {
                         // The label size is the font-size selection plus 200. A non-numeric
                         // selection makes Parse throw, which the catch below reports.
-                        int int2 = int.Parse(ComboBox_FontSize.SelectedValue.ToString());
-                        System.Windows.Media.FormattedText formattedText = new System.Windows.Media.FormattedText(plxFiducialViewModel1.NumberId.ToString(), System.Threading.Thread.CurrentThread.CurrentCulture, System.Windows.FlowDirection.LeftToRight, _textTypeFace, System.Convert.ToDouble((int)unchecked(int2 + 200)), _textBrush);
-                        int int2_1 = (int)((plxFiducialViewModel1.X - DefaultDisplayFiducialSize * 0.5) * PixelPerMicron);
-                        int num1 = (int)((plxFiducialViewModel1.X + DefaultDisplayFiducialSize * 0.5) * PixelPerMicron);
-                        int num2 = (int)((plxFiducialViewModel1.Y + DefaultDisplayFiducialSize * 0.5) * PixelPerMicron);
-                        int num3 = (int)((plxFiducialViewModel1.Y - DefaultDisplayFiducialSize * 0.5) * PixelPerMicron);
-                        num2 = (int)_coorSysReferencePt.Y - num2;
-                        num3 = (int)_coorSysReferencePt.Y - num3;
-                        int2_1 -= (int)_coorSysReferencePt.X;
-                        num1 -= (int)_coorSysReferencePt.X;
+                        int fontSize = int.Parse(ComboBox_FontSize.SelectedValue.ToString());
+                        System.Windows.Media.FormattedText formattedText = new System.Windows.Media.FormattedText(fiducial.NumberId.ToString(), System.Threading.Thread.CurrentThread.CurrentCulture, System.Windows.FlowDirection.LeftToRight, _textTypeFace, fontSize + 200, _textBrush);
+                        int left = (int)((fiducial.X - DefaultDisplayFiducialSize * 0.5) * PixelPerMicron);
+                        int right = (int)((fiducial.X + DefaultDisplayFiducialSize * 0.5) * PixelPerMicron);
+                        int top = (int)((fiducial.Y + DefaultDisplayFiducialSize * 0.5) * PixelPerMicron);
+                        int bottom = (int)((fiducial.Y - DefaultDisplayFiducialSize * 0.5) * PixelPerMicron);
+                        top = (int)_coorSysReferencePt.Y - top;
+                        bottom = (int)_coorSysReferencePt.Y - bottom;
+                        left -= (int)_coorSysReferencePt.X;
+                        right -= (int)_coorSysReferencePt.X;
                         // This places the label one half marker width to the left of the marker
                         // and at its vertical centre.
-                        System.Windows.Media.Geometry geometry = formattedText.BuildGeometry(new System.Windows.Point(System.Convert.ToDouble(unchecked(int2_1 - (num1 - int2_1) / 2 - formattedText.Width / 2.0)), System.Convert.ToDouble(num2 - (num2 - num3) / 2)));
+                        System.Windows.Media.Geometry geometry = formattedText.BuildGeometry(new System.Windows.Point(left - (right - left) / 2 - formattedText.Width / 2.0, top - (top - bottom) / 2));
                         // Xor cuts the digit out of the marker shape so the number shows even
                         // where the two overlap.
-                        System.Windows.Media.CombinedGeometry combinedGeometry = new System.Windows.Media.CombinedGeometry(System.Windows.Media.GeometryCombineMode.Xor, plxFiducialViewModel1.DisplayFiducial, geometry);
-                        plxFiducialViewModel1.DisplayFiducial = (System.Windows.Media.Geometry)combinedGeometry;
+                        System.Windows.Media.CombinedGeometry combinedGeometry = new System.Windows.Media.CombinedGeometry(System.Windows.Media.GeometryCombineMode.Xor, fiducial.DisplayFiducial, geometry);
+                        fiducial.DisplayFiducial = combinedGeometry;
                     }
                     // The display list slot is updated in place so the draw order of the other
                     // fiducials stays the same.
-                    _allDisplayLocalFiducials[int1] = plxFiducialViewModel1.DisplayFiducial;
+                    _allDisplayLocalFiducials[displayIndex] = fiducial.DisplayFiducial;
                     return;
                 }
                 // A BoardId change moves the fiducial out of whichever board currently holds it
                 // and into another board's list.
                 if (e.PropertyName == "BoardId")
                 {
-                    JPBusinessLayerM.Plx.PlxFiducialViewModel plxFiducialViewModel2 = (JPBusinessLayerM.Plx.PlxFiducialViewModel)sender;
-                    foreach (JPBusinessLayerM.Plx.PlxBoardViewModel plxBoardViewModel in _plxFile.Panel.Boards)
+                    JPBusinessLayerM.Plx.PlxFiducialViewModel fiducial = (JPBusinessLayerM.Plx.PlxFiducialViewModel)sender;
+                    foreach (JPBusinessLayerM.Plx.PlxBoardViewModel board in _plxFile.Panel.Boards)
                     {
-                        int int3 = plxBoardViewModel.Fiducials.IndexOf(plxFiducialViewModel2);
-                        if (int3 >= 0)
+                        int index = board.Fiducials.IndexOf(fiducial);
+                        if (index >= 0)
                         {
-                            plxBoardViewModel.Fiducials.Remove(plxFiducialViewModel2);
-                            int3 = plxFiducialViewModel2.BoardIndex;
+                            board.Fiducials.Remove(fiducial);
+                            index = fiducial.BoardIndex;
                             // Empty boards are appended until the target index exists, so the Add
                             // below cannot go out of range.
-                            if (_plxFile.Panel.Boards.Count <= int3)
+                            if (_plxFile.Panel.Boards.Count <= index)
                             {
-                                for (int int4 = _plxFile.Panel.Boards.Count; int4 <= int3; int4++)
+                                for (int newBoardIndex = _plxFile.Panel.Boards.Count; newBoardIndex <= index; newBoardIndex++)
                                 {
                                     _plxFile.Panel.Boards.Add(new JPBusinessLayerM.Plx.PlxBoardViewModel());
                                 }
                             }
-                            _plxFile.Panel.Boards[int3].Fiducials.Add(plxFiducialViewModel2);
+                            _plxFile.Panel.Boards[index].Fiducials.Add(fiducial);
                             break;
                         }
                     }
@@ -461,40 +454,40 @@ namespace JPGui.CustomUC
             {
                 if (e.PropertyName == "X" || e.PropertyName == "Y")
                 {
-                    JPBusinessLayerM.Plx.PlxFiducialViewModel plxFiducialViewModel = (JPBusinessLayerM.Plx.PlxFiducialViewModel)sender;
-                    int int1 = _allDisplayGlobalFiducials.IndexOf(plxFiducialViewModel.DisplayFiducial);
-                    _RedrawFiducial(plxFiducialViewModel);
-                    bool flag = false;
+                    JPBusinessLayerM.Plx.PlxFiducialViewModel fiducial = (JPBusinessLayerM.Plx.PlxFiducialViewModel)sender;
+                    int displayIndex = _allDisplayGlobalFiducials.IndexOf(fiducial.DisplayFiducial);
+                    _RedrawFiducial(fiducial);
+                    bool samePositionAsEarlier = false;
 
                     // Same duplicate-position test as for local fiducials: the label is skipped
                     // when an earlier fiducial sits at the same point.
-                    for (int i = 0; i < plxFiducialViewModel.NumberId; i++)
+                    for (int i = 0; i < fiducial.NumberId; i++)
                     {
-                        if (plxFiducialViewModel.NumberId != i + 1 && plxFiducialViewModel.X == _plxFile.Panel.Fiducials[i].X && plxFiducialViewModel.Y == _plxFile.Panel.Fiducials[i].Y)
+                        if (fiducial.NumberId != i + 1 && fiducial.X == _plxFile.Panel.Fiducials[i].X && fiducial.Y == _plxFile.Panel.Fiducials[i].Y)
                         {
-                            flag = true;
+                            samePositionAsEarlier = true;
                             break;
                         }
                     }
-                    if (!flag)
+                    if (!samePositionAsEarlier)
                     {
-                        int int2  = int.Parse(ComboBox_FontSize.SelectedValue.ToString());
-                        System.Windows.Media.FormattedText formattedText = new System.Windows.Media.FormattedText(plxFiducialViewModel.NumberId.ToString(), System.Threading.Thread.CurrentThread.CurrentCulture, System.Windows.FlowDirection.LeftToRight, _textTypeFace, System.Convert.ToDouble(int2 + 200), _textBrush);
-                        int int3 = (int)((plxFiducialViewModel.X - DefaultDisplayFiducialSize * 0.5) * PixelPerMicron);
-                        int int4 = (int)((plxFiducialViewModel.X + DefaultDisplayFiducialSize * 0.5) * PixelPerMicron);
-                        int int5 = (int)((plxFiducialViewModel.Y + DefaultDisplayFiducialSize * 0.5) * PixelPerMicron);
-                        int int6 = (int)((plxFiducialViewModel.Y - DefaultDisplayFiducialSize * 0.5) * PixelPerMicron);
-                        int5 = (int)_coorSysReferencePt.Y - int5;
-                        int6 = (int)_coorSysReferencePt.Y - int6;
-                        int3 -= (int)_coorSysReferencePt.X;
-                        int4 -= (int)_coorSysReferencePt.X;
+                        int fontSize = int.Parse(ComboBox_FontSize.SelectedValue.ToString());
+                        System.Windows.Media.FormattedText formattedText = new System.Windows.Media.FormattedText(fiducial.NumberId.ToString(), System.Threading.Thread.CurrentThread.CurrentCulture, System.Windows.FlowDirection.LeftToRight, _textTypeFace, fontSize + 200, _textBrush);
+                        int left = (int)((fiducial.X - DefaultDisplayFiducialSize * 0.5) * PixelPerMicron);
+                        int right = (int)((fiducial.X + DefaultDisplayFiducialSize * 0.5) * PixelPerMicron);
+                        int top = (int)((fiducial.Y + DefaultDisplayFiducialSize * 0.5) * PixelPerMicron);
+                        int bottom = (int)((fiducial.Y - DefaultDisplayFiducialSize * 0.5) * PixelPerMicron);
+                        top = (int)_coorSysReferencePt.Y - top;
+                        bottom = (int)_coorSysReferencePt.Y - bottom;
+                        left -= (int)_coorSysReferencePt.X;
+                        right -= (int)_coorSysReferencePt.X;
                         // Same label placement as for local fiducials: one half marker width left
                         // of the marker, vertically centred.
-                        System.Windows.Media.Geometry geometry = formattedText.BuildGeometry(new System.Windows.Point(System.Convert.ToDouble(unchecked(int3 - (int4 - int3) / 2 - formattedText.Width / 2.0)), System.Convert.ToDouble(int5 - (int5 - int6) / 2)));
-                        System.Windows.Media.CombinedGeometry combinedGeometry = new System.Windows.Media.CombinedGeometry(System.Windows.Media.GeometryCombineMode.Xor, plxFiducialViewModel.DisplayFiducial, geometry);
-                        plxFiducialViewModel.DisplayFiducial = (System.Windows.Media.Geometry)combinedGeometry;
+                        System.Windows.Media.Geometry geometry = formattedText.BuildGeometry(new System.Windows.Point(left - (right - left) / 2 - formattedText.Width / 2.0, top - (top - bottom) / 2));
+                        System.Windows.Media.CombinedGeometry combinedGeometry = new System.Windows.Media.CombinedGeometry(System.Windows.Media.GeometryCombineMode.Xor, fiducial.DisplayFiducial, geometry);
+                        fiducial.DisplayFiducial = combinedGeometry;
                     }
-                    _allDisplayGlobalFiducials[int1] = plxFiducialViewModel.DisplayFiducial;
+                    _allDisplayGlobalFiducials[displayIndex] = fiducial.DisplayFiducial;
                 }
             }
             catch (System.Exception myException)
@@ -514,14 +507,12 @@ namespace JPGui.CustomUC
             // NumberId is 1-based and equals the position in the list after the add. For example,
             // with three existing marks the new one gets 4.
             int count = _plxFile.Panel.Fiducials.Count;
-            EvtaRix.DataLayer.Fiducial fiducial1 = new EvtaRix.DataLayer.Fiducial();
-            fiducial1.X = 0;
-            fiducial1.Y = 0;
-            EvtaRix.DataLayer.Fiducial fiducial2 = fiducial1;
+            EvtaRix.DataLayer.Fiducial fiducial = new EvtaRix.DataLayer.Fiducial();
+            fiducial.X = 0;
+            fiducial.Y = 0;
             // A new mark starts at 0,0 on board 0 and is then edited in the grid.
-            JPBusinessLayerM.Plx.PlxFiducialViewModel plxFiducialViewModel = new JPBusinessLayerM.Plx.PlxFiducialViewModel(new JPBusinessLayerM.Plx.PlxFiducial { BoardId = new int?(0), Fiducial = fiducial2 });
-            plxFiducialViewModel.NumberId = count
-                                + 1;
+            JPBusinessLayerM.Plx.PlxFiducialViewModel plxFiducialViewModel = new JPBusinessLayerM.Plx.PlxFiducialViewModel(new JPBusinessLayerM.Plx.PlxFiducial { BoardId = new int?(0), Fiducial = fiducial });
+            plxFiducialViewModel.NumberId = count + 1;
             // The handler is attached before the mark joins the list, so edits made right away
             // through the grid already redraw it.
             plxFiducialViewModel.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(_GlobalFiducialPropertyChangeEvent);
@@ -557,13 +548,11 @@ namespace JPGui.CustomUC
             // Local numbering follows the rows shown in the local grid, not the fiducial count of
             // any one board.
             int count = DataGrid_PlxLocalFiducial.Items.Count;
-            EvtaRix.DataLayer.Fiducial fiducial1 = new EvtaRix.DataLayer.Fiducial();
-            fiducial1.X = 0;
-            fiducial1.Y = 0;
-            EvtaRix.DataLayer.Fiducial fiducial2 = fiducial1;
-            JPBusinessLayerM.Plx.PlxFiducialViewModel plxFiducialViewModel = new JPBusinessLayerM.Plx.PlxFiducialViewModel(new JPBusinessLayerM.Plx.PlxFiducial { BoardId = new int?(1), Fiducial = fiducial2 });
-            plxFiducialViewModel.NumberId = count
-                                + 1;
+            EvtaRix.DataLayer.Fiducial fiducial = new EvtaRix.DataLayer.Fiducial();
+            fiducial.X = 0;
+            fiducial.Y = 0;
+            JPBusinessLayerM.Plx.PlxFiducialViewModel plxFiducialViewModel = new JPBusinessLayerM.Plx.PlxFiducialViewModel(new JPBusinessLayerM.Plx.PlxFiducial { BoardId = new int?(1), Fiducial = fiducial });
+            plxFiducialViewModel.NumberId = count + 1;
             plxFiducialViewModel.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(_LocalFiducialPropertyChangeEvent);
             // New local marks always go to the first board (BoardId 1: Delete finds the board by
             // BoardIndex). Changing BoardId afterwards moves them to another board.
