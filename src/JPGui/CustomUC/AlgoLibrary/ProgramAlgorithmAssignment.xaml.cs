@@ -353,21 +353,7 @@ namespace JPGui.CustomUC.AlgoLibrary
                             devicename = devicename.Substring(0, (devicename.Length >= 25) ? 25 : devicename.Length); 
                             algo.RenameDeviceName(devicename);
 
-                            int runningNumber = 0;
-                            // Renaming is repeated until the name is unused in the target
-                            // database, so an existing algorithm is never overwritten by the copy.
-                            while (_selectedDatabase.AlgoMapTable.AlgoDeviceMap.ContainsKey(algo.DeviceName))//rename the device name
-                            {
-                                runningNumber++;
-                                string suffix = runningNumber.ToString();
-                                devicename = (vm.DeviceType[0] + vm.PartNumbers).ToLower();
-                                // On a clash the stem is shortened so stem plus counter still fits
-                                // 25 characters. Example: a 25-character stem with counter 12
-                                // keeps 23 characters and appends "12". The counter starts at 1
-                                // and rises until the name is free.
-                                devicename = devicename.Substring(0, Math.Min(devicename.Length, 25 - suffix.Length)) + suffix;
-                                algo.RenameDeviceName(devicename);
-                            }
+                            _RenameDeviceNameUntilUnused(algo, vm);
                             AddAlgorithmIntoDatabase(algo);
                         }
                     }
@@ -399,19 +385,32 @@ namespace JPGui.CustomUC.AlgoLibrary
                             string devicename = (vm.DeviceType[0] + vm.PartNumbers).ToLower();
                             devicename = devicename.Substring(0, (devicename.Length >= 25) ? 25 : devicename.Length); 
                             algo.RenameDeviceName(devicename);
-                            int runningNumber = 0;
-                            while (_selectedDatabase.AlgoMapTable.AlgoDeviceMap.ContainsKey(algo.DeviceName))//rename the device name
-                            {
-                                runningNumber++;
-                                string suffix = runningNumber.ToString();
-                                devicename = (vm.DeviceType[0] + vm.PartNumbers).ToLower();
-                                devicename = devicename.Substring(0, Math.Min(devicename.Length, 25 - suffix.Length)) + suffix;
-                                algo.RenameDeviceName(devicename);
-                            }
+                            _RenameDeviceNameUntilUnused(algo, vm);
                             AddAlgorithmIntoDatabase(algo);
                         }
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// Renaming is repeated until the name is unused in the target database, so an existing
+        /// algorithm is never overwritten by the copy.
+        /// </summary>
+        private void _RenameDeviceNameUntilUnused(Algorithm algo, AlgorithmAssignmentListViewModel vm)
+        {
+            int runningNumber = 0;
+            while (_selectedDatabase.AlgoMapTable.AlgoDeviceMap.ContainsKey(algo.DeviceName))//rename the device name
+            {
+                runningNumber++;
+                string suffix = runningNumber.ToString();
+                string devicename = (vm.DeviceType[0] + vm.PartNumbers).ToLower();
+                // On a clash the stem is shortened so stem plus counter still fits
+                // 25 characters. Example: a 25-character stem with counter 12
+                // keeps 23 characters and appends "12". The counter starts at 1
+                // and rises until the name is free.
+                devicename = devicename.Substring(0, Math.Min(devicename.Length, 25 - suffix.Length)) + suffix;
+                algo.RenameDeviceName(devicename);
             }
         }
 
