@@ -42,14 +42,19 @@ namespace JPGui
                 return;
             }
             
-            // Creates the product key under the local machine hive on first run; this needs write
+            // Creates the product key under the local machine hive on first run, and stores a
+            // plain password that an earlier version left there as its hash; both need write
             // access there.
             RegistryKey regkey = Registry.LocalMachine.OpenSubKey(_subkey);
             if (regkey == null)
             {
                 RegistryKey rk;
                 rk = Registry.LocalMachine.CreateSubKey(_subkey);
-                rk.SetValue("password", "PASSWORD_PLACEHOLDER", RegistryValueKind.String);
+                rk.SetValue("password", CustomUC.Login.HashPassword("PASSWORD_PLACEHOLDER"), RegistryValueKind.String);
+            }
+            else if (regkey.GetValue("password") is string password && !CustomUC.Login.IsHashed(password))
+            {
+                Registry.LocalMachine.CreateSubKey(_subkey).SetValue("password", CustomUC.Login.HashPassword(password), RegistryValueKind.String);
             }
 
             CustomUC.LanguageSetting.StrLanguage = "JPGui.Resources.Languages.English";
