@@ -352,6 +352,8 @@ namespace JPGui.CustomUC
                                 }
                             }
                         }
+                        _DrawFiducials();
+                        _DrawBoardNo();
                         _DrawRuller();
                         _DrawArrow();
                         _DrawArrowText();

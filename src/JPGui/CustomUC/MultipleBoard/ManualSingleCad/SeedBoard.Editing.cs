@@ -194,6 +194,8 @@ namespace JPGui.CustomUC.MultipleBoard.ManualSingleCad
                             }
                         }
 
+                        _DrawFiducials();
+                        _DrawBoardNo();
                         _DrawRuller();
                         _DrawArrow();
                         _DrawArrowText();
