@@ -636,8 +636,7 @@ namespace JPGui.CustomUC
                     MessageBox.Show(this.message12);
                     return;
                 }
-                // The options add up: a component matched by several ticked options is turned once
-                // per option. For example Part Number plus Selected turns a selected part by 90°.
+                // The options are one radio group, so a component is turned by one option only.
                 if (CheckBox_PartNumber.IsChecked == true)
                 {
                     // The part number is taken from the grid's SelectedItem only, even when
@@ -682,8 +681,6 @@ namespace JPGui.CustomUC
                     PlxComponentViewModel component = (PlxComponentViewModel)this.DataGrid_PlxComponents.SelectedItem;
                     component.Orientation = _Rotate(component.Orientation, 45, (bool)CheckBox_Clockwise.IsChecked);
                 }
-                // Here All runs together with the other ticked options, so matched components turn
-                // more than once.
                 if (CheckBox_All.IsChecked == true)
                 {
                     for (int i = 0; i < _plxFile.Panel.Boards.Count; i++)

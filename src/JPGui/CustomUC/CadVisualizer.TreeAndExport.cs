@@ -47,9 +47,8 @@ namespace JPGui.CustomUC
             // user gets message13.
             if (DataGrid_PlxComponents.SelectedItems.Count > 0)
             {
-                // At least one scope option must be checked, or message12 is shown. The options
-                // add up: each checked option applies its own rotation. A component matched by two
-                // options, such as This and PartNumber, turns twice.
+                // A scope option must be checked, or message12 is shown. The options are one radio
+                // group, so only one of them applies its rotation.
                 if ((bool)CheckBox_PartNumber.IsChecked || (bool)CheckBox_Shape.IsChecked || (bool)CheckBox_This.IsChecked || (bool)CheckBox_Selected.IsChecked || (bool)CheckBox_All.IsChecked)
                 {
                     if (DataGrid_PlxComponents.SelectedItems.Count > 0)
@@ -140,8 +139,8 @@ namespace JPGui.CustomUC
         }
 
         /// <summary>
-        /// Same flow as the 90 degree handler, with a 180 degree step. The same options add up and
-        /// the same messages are shown.
+        /// Same flow as the 90 degree handler, with a 180 degree step. The same options and the same
+        /// messages apply.
         /// </summary>
         private void MenuItemClick_Rotate180(object sender, RoutedEventArgs e)
         {

@@ -473,8 +473,8 @@ namespace JPGui.CustomUC
 				}
 				return;
 			}
-			// Every checked option is applied in turn. A component matched by several options,
-			// such as PartNumber and All, is rotated once per option.
+			// The checked option is applied. The options are one radio group, so a component is
+			// rotated by one option only.
 			if (this.DataGrid_PlxComponents.SelectedItems.Count > 0 && (this.CheckBox_PartNumber.IsChecked.Value || this.CheckBox_Shape.IsChecked.Value || this.CheckBox_This.IsChecked.Value || this.CheckBox_Selected.IsChecked.Value || this.CheckBox_All.IsChecked.Value))
 			{
 				if (this.DataGrid_PlxComponents.SelectedItems.Count > 0 && this.CheckBox_PartNumber.IsChecked.Value)

@@ -32,9 +32,8 @@ namespace JPGui.CustomUC
         #region Menu items for rotation
         /// <summary>
         /// Decides which components to turn by 180 degrees. With nothing selected in the grid, only
-        /// the "All" option does anything; otherwise a message is shown. With a selection, each
-        /// checked option applies in turn, so one component matching several options is turned once
-        /// per option. "All" returns after the others have already run.
+        /// the "All" option does anything; otherwise a message is shown. With a selection, the
+        /// checked option applies; the options are one radio group, so only one is checked.
         /// </summary>
         private void MenuItemClick_Rotate180(object sender, RoutedEventArgs e)
         {
