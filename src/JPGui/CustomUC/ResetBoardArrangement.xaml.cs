@@ -815,8 +815,9 @@ namespace JPGui.CustomUC
         private bool validateRepeat()
         {
             // Rules for each cell: column 0 (Row_No) is skipped, and each value must be a whole
-            // number from 0 to Boards.Count. 0 marks an empty slot and may repeat, but any other
-            // number may appear only once. All problems are gathered into one message rather than
+            // number from 0 to Boards.Count. 0 marks an empty slot and may repeat there, but a
+            // board's slot needs a number from 1 to Boards.Count, and any such number may appear
+            // only once, so every board gets one position. All problems are gathered into one message rather than
             // stopping at the first.
             DataView view = (DataView)this.BoardGrid.ItemsSource;
             List<int> boardNoList = new List<int>();
@@ -834,8 +835,9 @@ namespace JPGui.CustomUC
                     try
                     {
                         num = Convert.ToInt32(o[i]);
-                        // out of the boards count
-                        if (num > _plxFile.Panel.Boards.Count() || num < 0)
+                        // out of the boards count; 0 only fits a slot that holds no board
+                        if (num > _plxFile.Panel.Boards.Count() || num < 0
+                            || (num == 0 && i - 1 < _boards[row].Length && _boards[row][i - 1] != null))
                         {
                             // The message is built as message1 + 1-based row + message2 + grid
                             // column (index 0 is Row_No) + message3 + value + message4. A message
