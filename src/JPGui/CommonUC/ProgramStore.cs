@@ -72,8 +72,7 @@ namespace JPGui.CommonUC
         }
 
         /// <summary>
-        /// Rewrites the whole file from the current list. Errors are swallowed, so a failed save is
-        /// silent.
+        /// Rewrites the whole file from the current list. A failed save throws to the caller.
         /// </summary>
         public void SaveToFile()
         {
@@ -90,7 +89,7 @@ namespace JPGui.CommonUC
             }
             catch (System.Exception ex)
             {
-                string msg = ex.Message;
+                throw new System.IO.IOException("The program list was not saved to " + fileFullPath + ": " + ex.Message, ex);
             }
         }
 
