@@ -81,6 +81,9 @@ namespace JPGui.CustomUC.AlgoLibrary
         private void _LoadDatabases(string folderPath)
         {
             TreeView_Library.Items.Clear();
+            // A folder that does not exist leaves the tree empty.
+            if (!Directory.Exists(folderPath))
+                return;
 
             List<string> strFolders = new List<string>(Directory.GetDirectories(folderPath));
             foreach (var strFolder in strFolders)
@@ -283,8 +286,7 @@ namespace JPGui.CustomUC.AlgoLibrary
 
         private void ButtonRefresh_Click(object sender, RoutedEventArgs e)
         {
-            // Takes whatever is typed in the box, so a path that does not exist makes
-            // Directory.GetDirectories throw here.
+            // Takes whatever is typed in the box; a path that does not exist gives an empty tree.
             _libraryRootPath = TextBox_LibraryRootPath.Text;
             _LoadDatabases(_libraryRootPath);
         }
