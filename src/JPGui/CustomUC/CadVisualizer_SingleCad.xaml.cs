@@ -1213,8 +1213,8 @@ namespace JPGui.CustomUC
 
                         this._DrawOrigin();
                         this._RedrawPanel(_plxFile.Panel);
-                        // The reference point may have moved, so every board, component and
-                        // fiducial is redrawn, not just the edited one.
+                        // The reference point may have moved, so every board and component is
+                        // redrawn, not just the edited one.
                         for (int i = 0; i < this._plxFile.Panel.Boards.Count; i++)
                         {
                             PlxBoardViewModel eachPlxBoard = this._plxFile.Panel.Boards[i];

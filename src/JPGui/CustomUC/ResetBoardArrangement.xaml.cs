@@ -817,8 +817,8 @@ namespace JPGui.CustomUC
             // Rules for each cell: column 0 (Row_No) is skipped, and each value must be a whole
             // number from 0 to Boards.Count. 0 marks an empty slot and may repeat there, but a
             // board's slot needs a number from 1 to Boards.Count, and any such number may appear
-            // only once, so every board gets one position. All problems are gathered into one message rather than
-            // stopping at the first.
+            // only once, so every board gets one position. All problems are gathered into one
+            // message rather than stopping at the first.
             DataView view = (DataView)this.BoardGrid.ItemsSource;
             List<int> boardNoList = new List<int>();
             bool isWrong = false;
